@@ -1,0 +1,50 @@
+using System;
+using System.Web.UI;
+using System.Text;
+
+namespace WbControls
+{
+    public class ClientDateControl : Control, INamingContainer
+    {
+        public DateTime Value
+        {
+            get
+            {
+                EnsureChildControls();
+                string s = (string)Page.Request.Form[this.ID];
+                if (s == null)
+                {
+                    return DateTime.Now;
+                }
+
+                DateTime returnVal;
+                String[] sDate = s.Split(',');
+                try
+                {
+                    returnVal = new DateTime(Int32.Parse(sDate[0]),Int32.Parse(sDate[1])+1,Int32.Parse(sDate[2]),Int32.Parse(sDate[3]),Int32.Parse(sDate[4]),Int32.Parse(sDate[5]));
+                    return returnVal;
+                }
+                catch
+                {
+                    return DateTime.Now;
+                }
+            }
+        }
+        protected override void CreateChildControls()
+        {
+            string id=this.ID;
+            StringBuilder clientScript = new StringBuilder();
+            clientScript.Append("<input type='hidden' name='");
+            clientScript.Append(id);
+            clientScript.Append("' id='");
+            clientScript.Append(id);
+            clientScript.Append("'>");
+            clientScript.Append("\n<script language=javascript>\n d=new Date();");
+            clientScript.Append("\ndocument.all.");
+            clientScript.Append(id);
+            clientScript.Append(".value=d.getYear()+\",\"+d.getMonth()+\",\"+d.getDate()+\",\"+ d.getHours() +\",\"+ d.getMinutes() +\",\"+ d.getSeconds();");
+            clientScript.Append("\n</script>");
+            this.Controls.Add(new LiteralControl(clientScript.ToString()));
+        }
+    }
+}
