@@ -18,6 +18,12 @@ namespace Talradex.Pager
 
 		private StringBuilder _text = new StringBuilder();
 
+		public string First = "首页";
+		public string Last = "尾页";
+		public string Prev = "前页";
+		public string Next = "后页";
+		public string Pages = "页";
+
 		public Pager(int curPage,int recordNum,int pageSize,string query)
 		{
 			_copyright = "　<a href=http://www.news.example/ title=示例新闻.Net><font class=gray>示例新闻.Net</font></a>";
@@ -117,7 +123,9 @@ namespace Talradex.Pager
 		{
 			get 
 			{
-				return (_text.ToString());
+				return (_text.ToString().Replace(">首页<", ">" + First + "<").Replace(">前页<", ">" + Prev + "<")
+					.Replace(">后页<", ">" + Next + "<").Replace(">尾页<", ">" + Last + "<")
+					.Replace("页/第", Pages + "/第").Replace("页　　", Pages + "　　"));
 			}
 		}
 	}

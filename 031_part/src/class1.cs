@@ -35,5 +35,13 @@ namespace Talradex.Time
 
 			return strTime;
 		}
+
+		/// <summary>按配置的日期格式（dateFormat）显示时间，格式为空时同 FormatTime(theTime)</summary>
+		public static string FormatTime(DateTime theTime, string format)
+		{
+			if (format == null || format.Trim() == "")
+				return FormatTime(theTime);
+			return theTime.ToString(format);
+		}
 	}
 }

@@ -23,6 +23,7 @@ namespace Article.Admin
 		public Hashtable lang;
 		public NewsStyle style=new NewsStyle();
 		protected DataTable DTlistStyle=new DataTable("listStyle");
+		protected Hashtable HTlistStyle=new Hashtable();
 		public OleDbConnection myConnection =new OleDbConnection() ;
 		public OleDbDataAdapter myAdapter=new OleDbDataAdapter();
 		public OleDbCommand myCommand=new OleDbCommand();
@@ -74,6 +75,7 @@ namespace Article.Admin
 			dr["name"]="Summary";
 			dr["id"]="3";
 			DTlistStyle.Rows.Add(dr);
+			foreach(DataRow row in DTlistStyle.Rows) HTlistStyle.Add(row["name"],row["id"]);
 		}
 
 		protected void InitStyle(){InitStyle(0);}

@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 
 namespace Article.Admin
 {    
-	public class Remark : Talradex.BasePage	
+	public class Remark : BasePage	
 	{	
      		public System.Web.UI.WebControls.Label myLabel;         
 		public System.Web.UI.HtmlControls.HtmlForm myForm;

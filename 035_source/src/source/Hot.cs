@@ -33,7 +33,7 @@ public class Hot:BasePage
             Response.Write(thisCache);
         }
         else{
-            DataView dv = DVclass();
+            DataView dv = DTclass().DefaultView;
             GetHot(ref mySB,ref dv);
             Response.Write(mySB.ToString());
             Cache.Insert(thisCacheName.ToString(),mySB.ToString(),null,DateTime.Now.AddSeconds(myConst.CacheTime),System.Web.Caching.Cache.NoSlidingExpiration);

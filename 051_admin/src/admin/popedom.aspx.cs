@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Web.UI.WebControls;
 using Talradex.Consts;
-using Talradex.Common;
+using Talradex.Users;
 
 namespace Article.Admin
 {

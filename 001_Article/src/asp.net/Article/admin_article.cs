@@ -10,7 +10,7 @@ using Talradex.Pager;
 
 namespace Article.Admin
 {
-	public class Article:BasePage
+	public class ArticleList:BasePage
 	{
 		public Label myLabel;
 		public HtmlForm myForm;
@@ -70,7 +70,7 @@ namespace Article.Admin
 					else
 						strClassID=ppath+","+ClassID;
 					myReader.Close();
-					if(user.HavePower(user.Power,"chgnews")==false || user.HavePower(user.Classids,ClassID.ToString())==false)
+					if(user.HavePopedom(user.Popedom,"chgnews")==false || user.HavePopedom(user.Classids,ClassID.ToString())==false)
 					{
 						myLabel.Visible=true;
 						myLabel.Text="<font color=red>"+lang["no_right_delete"]+"</font>";
@@ -295,7 +295,7 @@ namespace Article.Admin
 		//超链接
 		public string TitleUrl(string title,int id,bool imgnews,bool headline,int classid,int userid,string permitGroups)
 		{
-			if(user.ID==userid || (user.HavePower(user.Power,"chgnews") && user.HavePower(user.Classids,classid.ToString()))==true)
+			if(user.ID==userid || (user.HavePopedom(user.Popedom,"chgnews") && user.HavePopedom(user.Classids,classid.ToString()))==true)
 				title="<img src=pic/canedit.gif align=absmiddle > <a href=admin_articleEdit.aspx?id="+id+">"+title+"</a>";
 			else
 				title="<img src=pic/cantedit.gif align=absmiddle> "+title;

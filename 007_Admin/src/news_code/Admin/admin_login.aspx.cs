@@ -11,7 +11,7 @@ namespace Article.Admin
 	using System.Security.Cryptography;
 	using System.Text;
 	using System.Web.Security;
-	using Talradex.StringUtility;
+	using Talradex.Consts;
 	using WbControls;
 
 

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using talradex.member;
+using Talradex.Member;
 
 namespace Article.Admin
 {

@@ -161,5 +161,8 @@ namespace Talradex.Consts
 		public string PicHeadline;
 		public string PicMore;
 		public string PicNavSeparator;
+		public string PicVclassBullet;
+		public string PicFlash;
+		public string PicDown;
 	}
 }

@@ -19,7 +19,7 @@ namespace Article.Admin
 		public void Page_Load(Object sender, EventArgs E)
 		{
 			lang = GetLanguage("admin_power.aspx");
-			if(user.Class != E_UserClass.SuperUser)
+			if(user.Class != 1)
 				Page.Visible = false;
 			else
 			{

@@ -6,10 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Talradex.Database;
 using Talradex.Consts;
-using Talradex.Security;
-using Talradex.Templates;
 using Talradex.Users;
 
 

@@ -26,6 +26,7 @@ namespace Article
         public System.Web.UI.WebControls.Repeater myRepeater;
         public WbControls.ClientDateControl clientDate;
         private int ArticleID;
+        private int nclassID;
 
         public void Page_Load(Object sender, EventArgs E)
         {

@@ -96,7 +96,7 @@ namespace Article.Admin
 				sTitleImg = TitleImg.Value;
 
 				if (ClearCss.Checked)
-					Content = Encode.Encode.ClearCss(Body.Value);
+					Content = Talradex.Encode.Encode.ClearCss(Body.Value);
 				else
 					Content = Body.Value;
 
@@ -289,15 +289,15 @@ namespace Article.Admin
 			NoPreview.Visible = true;
 			myLabel.Style["text-align"] = "left";
 			myLabel.Visible = true;
-			myLabel.Text = "<center class=atitle>" + Encode.Encode.HtmlEncode(Title.Value) + "</center><br>";
+			myLabel.Text = "<center class=atitle>" + Talradex.Encode.Encode.HtmlEncode(Title.Value) + "</center><br>";
 			myLabel.Text += "<div class=content style='width=95%;text-align:left'>";
 			if (Htmlable.Checked)
 				if (ClearCss.Checked)
-					myLabel.Text += Encode.Encode.HtmlDecode(Encode.Encode.ClearCss(Body.Value));
+					myLabel.Text += Talradex.Encode.Encode.HtmlDecode(Talradex.Encode.Encode.ClearCss(Body.Value));
 				else
-					myLabel.Text += Encode.Encode.HtmlDecode(Body.Value);
+					myLabel.Text += Talradex.Encode.Encode.HtmlDecode(Body.Value);
 			else
-				myLabel.Text += Encode.Encode.UbbCode(Body.Value);
+				myLabel.Text += Talradex.Encode.Encode.UbbCode(Body.Value);
 			myLabel.Text = myLabel.Text.Replace("[dvnews_ad]",myConst.NewsAd);
 			myLabel.Text = myLabel.Text.Replace("[dvnews_page]","<hr width='98%' size=2 align=center>");
 			myLabel.Text += "</div>";

@@ -3,8 +3,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.OleDb;
-using Article.TalraDex.Users;
-using Article.Consts;
+using Talradex.Users;
+using Talradex.Consts;
 namespace Article.Admin
 {
 	public class Main : BasePage

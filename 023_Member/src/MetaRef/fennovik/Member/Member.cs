@@ -20,7 +20,7 @@ namespace Talradex.Member
 			_id = (int)myReader["id"];
 			
 			if(!Convert.IsDBNull(myReader["email"])) _email = myReader["email"].ToString();
-			if(!Convert.IsDBNull(myReader["groupid"])) _groupid = (int)myReader["groupid"];
+			if(!Convert.IsDBNull(myReader["groupid"])) _groupid = myReader["groupid"].ToString().Split(',');
 			
 			_loged = true;
 		}
@@ -86,7 +86,7 @@ namespace Talradex.Member
 		/// <summary>
 		/// 组id。
 		/// </summary>
-		public int Groupid 
+		public string[] Groupid 
 		{
 			get
 			{
@@ -106,7 +106,7 @@ namespace Talradex.Member
 		}
 				
 		private int _id = 0;
-		private int _groupid = 0;
+		private string[] _groupid = new string[0];
 		private string _name = "";
 		private string _password = "";
 		private string _email = "";

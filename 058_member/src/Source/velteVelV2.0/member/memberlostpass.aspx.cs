@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using SmallPage;
 using System.Data;
 
 using System.Data.OleDb;

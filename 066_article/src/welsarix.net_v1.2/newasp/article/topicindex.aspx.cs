@@ -3,9 +3,8 @@ using System.Text;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using HtmlGetList;
+using Talradex.Consts;
 using System.Data;
-using Common;
 
 namespace Article {
 	public class TopicIndex : BasePage { //专题索引
@@ -24,7 +23,7 @@ namespace Article {
 				Response.Write(myCacheContent);
 				return;
 			}
-			DataView myDataView = DVclass();
+			DataView myDataView = DTclass().DefaultView;
 			GetTopic(ref mySB, ref myDataView);
 			Response.Write(mySB.ToString());
 			//結果放入 cache
@@ -52,7 +51,7 @@ namespace Article {
 				myCommand.Parameters.AddWithValue("@classid", DR["classid"]);
 				myReader=myCommand.ExecuteReader();
 				while (myReader.Read()){
-					mySBI.Append(myConst.Bullet);
+					mySBI.Append("<img src='"+style.PicBullet+"' align=absmiddle>");
 					mySBI.Append("<a href=list.aspx?topicid=");
 					mySBI.Append(myReader.GetInt32(0));
 					mySBI.Append(" target=_blank>");
