@@ -422,12 +422,12 @@ namespace Article
 			{
 				string className=(string)dv[i]["class"];
 				int cid=(int)dv[i]["classid"];
-				string permitGroups=(string)dv[i]["permitGroups"];
-				string aUrl=(string)dv[i]["aUrl"];
+				string permitGroups=dv[i]["permitGroups"].ToString();
+				string aUrl=dv[i]["aUrl"].ToString();
 				int id=(int)dv[i]["articleid"];
 				bool highlight=(bool)dv[i]["highlight"];
 				string title=(string)dv[i]["title"];
-				string writer=(string)dv[i]["writer"];
+				string writer=dv[i]["writer"].ToString();
 				DateTime datetime=(DateTime)dv[i]["dateandtime"];
 				int hits=(int)dv[i]["hits"];
 

@@ -81,7 +81,7 @@ namespace Talradex.Consts
 			AnyoneCanAdd=Convert.ToBoolean(dt.Rows[0]["anyoneCanAdd"]);
 			LanguageFile=dt.Rows[0]["languageFile"].ToString();
 			StyleID=0;
-			ConnString = "provider=Microsoft.Jet.OLEDB.4.0; Data Source="+s+"\\"+DatabaseName;
+			ConnString = "provider=Microsoft.Jet.OLEDB.4.0; Data Source="+s+"/"+DatabaseName;
 		}
 		public MyConst() {}
 		public MyConst(MyConst src)

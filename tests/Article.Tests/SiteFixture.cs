@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace Article.Tests
+{
+	/// <summary>
+	/// The site as start.sh runs it: a copy of web/ with a fresh database made from schema.sql,
+	/// the FastCGI Mono server and nginx on free ports of 127.0.0.1.
+	/// </summary>
+	public class SiteFixture : IDisposable
+	{
+		public readonly string Root;
+		public readonly string BaseUrl;
+		private readonly string temp;
+		private readonly List<Process> processes = new List<Process>();
+
+		public SiteFixture()
+		{
+			string repo = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(repo, "Article.csproj")))
+				repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+			temp = Path.Combine(Path.GetTempPath(), "dvnews-test-" + Guid.NewGuid().ToString("N"));
+			Root = Path.Combine(temp, "web");
+			CopyFolder(Path.Combine(repo, "web"), Root);
+			File.Delete(Path.Combine(Root, "dvnews.db"));
+			Run("sqlite3", Path.Combine(Root, "dvnews.db"), File.ReadAllText(Path.Combine(Root, "schema.sql")));
+
+			int port = FreePort(), fastcgi = FreePort();
+			string conf = File.ReadAllText(Path.Combine(repo, "host", "nginx.conf"))
+				.Replace("@ROOT@", Root).Replace("@TEMP@", temp)
+				.Replace("@PORT@", port.ToString()).Replace("@FASTCGI@", fastcgi.ToString());
+			File.WriteAllText(Path.Combine(temp, "nginx.conf"), conf);
+			Start("fastcgi-mono-server4", "/applications=/:" + Root + " /socket=tcp:127.0.0.1:" + fastcgi);
+			Start("nginx", "-c " + temp + "/nginx.conf -p " + temp + " -g \"daemon off;\"");
+			BaseUrl = "http://127.0.0.1:" + port + "/";
+
+			// The first request compiles the site; wait for it.
+			DateTime until = DateTime.Now.AddMinutes(3);
+			while (true)
+			{
+				try
+				{
+					using (HttpClient c = new HttpClient())
+					{
+						c.Timeout = TimeSpan.FromSeconds(120);
+						if (c.GetAsync(BaseUrl + "default.aspx").Result.StatusCode == HttpStatusCode.OK) break;
+					}
+				}
+				catch (Exception) { if (DateTime.Now > until) throw; }
+				Thread.Sleep(500);
+			}
+		}
+
+		/// <summary>A browser of its own: its own cookies.</summary>
+		public Browser NewBrowser()
+		{
+			return new Browser(BaseUrl);
+		}
+
+		public int Execute(string sql)
+		{
+			using (SqliteConnection c = Open())
+			using (SqliteCommand cmd = new SqliteCommand(sql, c))
+				return cmd.ExecuteNonQuery();
+		}
+
+		public object Scalar(string sql)
+		{
+			using (SqliteConnection c = Open())
+			using (SqliteCommand cmd = new SqliteCommand(sql, c))
+				return cmd.ExecuteScalar();
+		}
+
+		public long Insert(string sql)
+		{
+			using (SqliteConnection c = Open())
+			using (SqliteCommand cmd = new SqliteCommand(sql + "; select last_insert_rowid();", c))
+				return (long)cmd.ExecuteScalar();
+		}
+
+		private SqliteConnection Open()
+		{
+			SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(Root, "dvnews.db") + ";Version=3;");
+			c.Open();
+			return c;
+		}
+
+		private void Start(string file, string args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(file, args);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			Process p = Process.Start(info);
+			p.OutputDataReceived += delegate { };
+			p.ErrorDataReceived += delegate { };
+			p.BeginOutputReadLine();
+			p.BeginErrorReadLine();
+			processes.Add(p);
+		}
+
+		private static void Run(string file, string args, string input)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(file, args);
+			info.UseShellExecute = false;
+			info.RedirectStandardInput = true;
+			using (Process p = Process.Start(info))
+			{
+				p.StandardInput.Write(input);
+				p.StandardInput.Close();
+				p.WaitForExit();
+				if (p.ExitCode != 0) throw new InvalidOperationException(file + " failed");
+			}
+		}
+
+		public static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		private static void CopyFolder(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string f in Directory.GetFiles(from))
+				File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+			foreach (string d in Directory.GetDirectories(from))
+				CopyFolder(d, Path.Combine(to, Path.GetFileName(d)));
+		}
+
+		public void Dispose()
+		{
+			foreach (Process p in processes)
+			{
+				try { p.Kill(); p.WaitForExit(5000); } catch (Exception) { }
+			}
+			try { Directory.Delete(temp, true); } catch (Exception) { }
+		}
+	}
+
+	[CollectionDefinition("site")]
+	public class SiteCollection : ICollectionFixture<SiteFixture> { }
+
+	/// <summary>Requests with a cookie container, as a browser sends them.</summary>
+	public class Browser
+	{
+		public readonly CookieContainer Cookies = new CookieContainer();
+		private readonly HttpClient client;
+		private readonly string baseUrl;
+
+		public Browser(string baseUrl)
+		{
+			this.baseUrl = baseUrl;
+			HttpClientHandler handler = new HttpClientHandler();
+			handler.CookieContainer = Cookies;
+			handler.AllowAutoRedirect = false;
+			client = new HttpClient(handler);
+			client.Timeout = TimeSpan.FromSeconds(120);
+		}
+
+		public string UserAgent
+		{
+			set { client.DefaultRequestHeaders.UserAgent.ParseAdd(value); }
+		}
+
+		public HttpResponseMessage GetResponse(string path)
+		{
+			return client.GetAsync(baseUrl + path).Result;
+		}
+
+		public string Get(string path)
+		{
+			HttpResponseMessage r = GetResponse(path);
+			string body = r.Content.ReadAsStringAsync().Result;
+			if (r.StatusCode == HttpStatusCode.InternalServerError) throw new Exception("500 on " + path + ": " + body);
+			return body;
+		}
+
+		/// <summary>Posts a form as the page posts back: its hidden fields with the given values.</summary>
+		public HttpResponseMessage PostBack(string path, string page, IDictionary<string, string> values)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page,
+				"<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]+)\"[^>]*value=\"([^\"]*)\""))
+				form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+			foreach (KeyValuePair<string, string> kv in values) form[kv.Key] = kv.Value;
+			return Post(path, form);
+		}
+
+		public HttpResponseMessage Post(string path, IDictionary<string, string> form)
+		{
+			return client.PostAsync(baseUrl + path, new FormUrlEncodedContent(form)).Result;
+		}
+
+		public static string Body(HttpResponseMessage r)
+		{
+			string body = r.Content.ReadAsStringAsync().Result;
+			if (r.StatusCode == HttpStatusCode.InternalServerError) throw new Exception("500: " + body);
+			return body;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+<?xml version="1.0" encoding="utf-8"?>
+<dvnews>
+  <const>
+    <pagesize>20</pagesize>
+    <uploadpath>upload</uploadpath>
+    <uploadtype>gif,jpg,png,bmp,zip,rar,txt,doc,swf</uploadtype>
+    <uploadsize>500</uploadsize>
+    <picalign>left</picalign>
+    <showhits>true</showhits>
+    <smtpServer>127.0.0.1:2525</smtpServer>
+    <dbname>dvnews.db</dbname>
+    <showNew>true</showNew>
+    <openNews>false</openNews>
+    <siteName>动网新闻</siteName>
+    <siteUrl>http://127.0.0.1:8080/</siteUrl>
+    <siteEmail>webmaster@localhost</siteEmail>
+    <liststyle>1</liststyle>
+    <newsAd></newsAd>
+    <headAd></headAd>
+    <siteLogo></siteLogo>
+    <footer>动网新闻 版权所有 </footer>
+    <remarkInterval>1</remarkInterval>
+    <remarkHide></remarkHide>
+    <dateFormat>yyyy-MM-dd</dateFormat>
+    <charset>utf-8</charset>
+    <memberRegStop>false</memberRegStop>
+    <memberRegStopWords>admin,管理员</memberRegStopWords>
+    <memberCheck>false</memberCheck>
+    <memberRegVerifyMail>false</memberRegVerifyMail>
+    <remarkMemberOnly>false</remarkMemberOnly>
+    <bindNum>10</bindNum>
+    <anyoneCanAdd>false</anyoneCanAdd>
+    <languageFile>language.xml</languageFile>
+    <sqlConn></sqlConn>
+  </const>
+</dvnews>
