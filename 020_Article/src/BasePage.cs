@@ -57,8 +57,9 @@ namespace Article
 				myConst=new MyConst(myConst);
 
 			//当前类别
-			if(Request.QueryString["cid"]!=null)
-				classID=int.Parse(Request.QueryString["cid"]);
+			string cid=Request.QueryString["cid"]!=null?Request.QueryString["cid"]:Request.QueryString["classid"];
+			if(cid!=null)
+				classID=int.Parse(cid);
 			else
 				classID=0;
 
@@ -255,6 +256,7 @@ namespace Article
 				style.PicNew3=dv1[0]["PicNew3"].ToString();
 				style.PicBullet=dv1[0]["PicBullet"].ToString();
 				style.PicNavBullet=dv1[0]["PicNavBullet"].ToString();
+				style.PicVclassBullet=dv1[0]["PicVclassBullet"].ToString();
 				style.PicVclassClose=dv1[0]["PicVclassClose"].ToString();
 				style.PicVclassOpen=dv1[0]["PicVclassOpen"].ToString();
 				style.PicLock=dv1[0]["PicLock"].ToString();

@@ -32,7 +32,8 @@ namespace Article.Tests
 			Root = Path.Combine(temp, "web");
 			CopyFolder(Path.Combine(repo, "web"), Root);
 			File.Delete(Path.Combine(Root, "dvnews.db"));
-			Run("sqlite3", Path.Combine(Root, "dvnews.db"), File.ReadAllText(Path.Combine(Root, "schema.sql")));
+			Run("sqlite3", Path.Combine(Root, "dvnews.db"), File.ReadAllText(Path.Combine(Root, "schema.sql"))
+				+ File.ReadAllText(Path.Combine(repo, "tests", "Article.Tests", "Seed.sql")));
 
 			int port = FreePort(), fastcgi = FreePort();
 			string conf = File.ReadAllText(Path.Combine(repo, "host", "nginx.conf"))

@@ -12,7 +12,8 @@ using System.Web.Caching;
 public class Hot:BasePage
 {
      public void Page_Load(Object sender,EventArgs E){
-
+        ConnOpen();
+        lang=GetLanguage("hot.aspx");
         InitPage();
         InitConst();
         InitStyle();

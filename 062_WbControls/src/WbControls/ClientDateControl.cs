@@ -42,7 +42,7 @@ namespace WbControls
             clientScript.Append("\n<script language=javascript>\n d=new Date();");
             clientScript.Append("\ndocument.all.");
             clientScript.Append(id);
-            clientScript.Append(".value=d.getYear()+\",\"+d.getMonth()+\",\"+d.getDate()+\",\"+ d.getHours() +\",\"+ d.getMinutes() +\",\"+ d.getSeconds();");
+            clientScript.Append(".value=d.getFullYear()+\",\"+d.getMonth()+\",\"+d.getDate()+\",\"+ d.getHours() +\",\"+ d.getMinutes() +\",\"+ d.getSeconds();");
             clientScript.Append("\n</script>");
             this.Controls.Add(new LiteralControl(clientScript.ToString()));
         }

@@ -28,6 +28,8 @@ namespace Article
 
 		public void Page_Load()
 		{
+			ConnOpen();
+			lang=GetLanguage("js.aspx");
 			if(Request.QueryString["ClassID"]!=null) _classID=int.Parse(Request.QueryString["ClassID"]);
 			if(Request.QueryString["NclassID"]!=null) _nclassID=int.Parse(Request.QueryString["NclassID"]);
 			if(Request.QueryString["TopicID"]!=null) _topicID=int.Parse(Request.QueryString["TopicID"]);

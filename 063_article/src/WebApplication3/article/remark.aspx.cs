@@ -30,6 +30,8 @@ namespace Article
 
         public void Page_Load(Object sender, EventArgs E)
         {
+            ConnOpen();
+            lang=GetLanguage("remark.aspx");
             this.InitPage();
             this.ltMsg.Text = "";
             if (this.Request.QueryString["ID"] != null)

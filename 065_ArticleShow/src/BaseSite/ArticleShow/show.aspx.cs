@@ -72,7 +72,7 @@ namespace Article
 		{
 			StringBuilder sbIndex = new StringBuilder();
 			
-			myCommand.CommandText="select title, content, hits, dateAndTime, writer, writefrom, Nkey, permitGroups from article where articleID="+ArticleID;
+			myCommand.CommandText="select title, content, hits, dateAndTime, writer, writefrom, Nkey, permitGroups, classid from article where articleID="+ArticleID;
 		ConnOpen();
 			myReader=myCommand.ExecuteReader(); //执行SQL语句，获得DataReader对象
 
@@ -88,6 +88,7 @@ namespace Article
 			{
 				Nkey=myReader["nkey"].ToString(); //专题
 				Title=myReader["title"].ToString(); 
+				if(classID==0){classID=(int)myReader["classid"];InitConst();InitStyle();}
 
 				if(TimeLabel!=null) TimeLabel.Text=((DateTime)myReader["dateandtime"]).ToShortDateString(); 
 				if(AuthorLabel!=null) AuthorLabel.Text=myReader["writer"].ToString(); 

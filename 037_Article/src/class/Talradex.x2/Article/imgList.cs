@@ -27,6 +27,8 @@ namespace Article
 
 		public void Page_Load(object sender, EventArgs E)
 		{
+			ConnOpen();
+			lang=GetLanguage("imglist.aspx");
 			base.InitPage();
 			base.InitConst();
 			base.InitStyle();
@@ -65,7 +67,7 @@ namespace Article
 			{
 				Response.Write("<img src='");
 				Response.Write(style.PicVclassBullet);
-				Response.Write("' align=absmiddle> <a href=imgList.aspx?ClassID=");
+				Response.Write("' align=absmiddle> <a href=imglist.aspx?ClassID=");
 				Response.Write(myReader.GetInt32(0));
 				if (classID == myReader.GetInt32(0))
 					Response.Write(" style='font-weight:bold' >");

@@ -10,6 +10,10 @@ namespace Article {
 	public class TopicIndex : BasePage { //专题索引
 		public Label CopyRight;
 		public void Page_Load(Object sender, EventArgs E) {
+			ConnOpen();
+			lang=GetLanguage("topicindex.aspx");
+			InitConst();
+			InitStyle();
 			CopyRight.Text = myConst.Copyright;
 		}
 		//显示

@@ -9,6 +9,8 @@ namespace Article {
         public System.Web.UI.WebControls.Label NameLabel;
         
         public void Page_Load(object sender, System.EventArgs E) {
+            ConnOpen();
+            lang=GetLanguage("topiclist.aspx");
             this.InitPage();
             this.InitConst();
             this.InitStyle();
