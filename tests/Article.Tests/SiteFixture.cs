@@ -20,6 +20,7 @@ namespace Article.Tests
 	{
 		public readonly string Root;
 		public readonly string BaseUrl;
+		public readonly SmtpSink Mail = new SmtpSink();
 		private readonly string temp;
 		private readonly List<Process> processes = new List<Process>();
 
@@ -35,6 +36,7 @@ namespace Article.Tests
 			Run("sqlite3", Path.Combine(Root, "dvnews.db"), File.ReadAllText(Path.Combine(Root, "schema.sql"))
 				+ File.ReadAllText(Path.Combine(repo, "tests", "Article.Tests", "Seed.sql")));
 
+			SetConfig("smtpServer", "127.0.0.1:" + Mail.Port);
 			int port = FreePort(), fastcgi = FreePort();
 			string conf = File.ReadAllText(Path.Combine(repo, "host", "nginx.conf"))
 				.Replace("@ROOT@", Root).Replace("@TEMP@", temp)
@@ -65,6 +67,16 @@ namespace Article.Tests
 		public Browser NewBrowser()
 		{
 			return new Browser(BaseUrl);
+		}
+
+		/// <summary>Sets one element of config.cs; the site reads it again at its next request.</summary>
+		public void SetConfig(string name, string value)
+		{
+			string path = Path.Combine(Root, "config.cs");
+			string xml = File.ReadAllText(path);
+			xml = System.Text.RegularExpressions.Regex.Replace(xml, "<" + name + ">[^<]*</" + name + ">|<" + name + " />",
+				"<" + name + ">" + WebUtility.HtmlEncode(value) + "</" + name + ">");
+			File.WriteAllText(path, xml);
 		}
 
 		public int Execute(string sql)
@@ -147,6 +159,7 @@ namespace Article.Tests
 			{
 				try { p.Kill(); p.WaitForExit(5000); } catch (Exception) { }
 			}
+			Mail.Dispose();
 			try { Directory.Delete(temp, true); } catch (Exception) { }
 		}
 	}

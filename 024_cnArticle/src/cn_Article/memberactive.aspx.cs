@@ -25,6 +25,7 @@ namespace Article
 		{
 			if ( !Page.IsValid )
 				return;
+			ConnOpen();
 			DataSet ds=new DataSet();
 			string	name=Server.HtmlEncode(SqlEncode(tbName.Text));
 			myCommand.CommandText="select * from member_nc where name='"+name+"' ";

@@ -39,7 +39,7 @@ namespace Article
             Talradex.Esmtp.ESmtpMail myMail = new Talradex.Esmtp.ESmtpMail();
             myMail.From = MailFrom.Text;
             myMail.AddRecipient(MailTo.Text);
-            if (MailCc.Text != null) myMail.AddRecipient(MailCc.Text.Split(new char[] { ',' }));
+            if (MailCc.Text != "") myMail.AddRecipient(MailCc.Text.Split(new char[] { ',' }));
             myMail.Subject = lang["mail_subject"].ToString().Replace("[sender]", UserName.Text);
             myMail.Body = lang["mail_body_text"].ToString().Replace("[sender]", UserName.Text).Replace("[url]", Url.Value);
             myMail.HtmlBody = lang["mail_body_html"].ToString().Replace("[sender]", UserName.Text).Replace("[url]", Url.Value);

@@ -62,7 +62,7 @@ namespace Article.Admin
       myMail.From           = this.tbMailFrom.Text;	      
       myMail.AddRecipient(this.tbMailTo.Text);	      
       
-      if(this.tbMailCc.Text != null)
+      if(this.tbMailCc.Text != "")
         myMail.AddRecipient(this.tbMailCc.Text.Split(',')); 	      
       myMail.Subject        = this.tbMailSubject.Text;	
       myMail.HtmlBody       = this.MailBody.Text;

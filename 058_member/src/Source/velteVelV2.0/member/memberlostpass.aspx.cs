@@ -84,6 +84,7 @@ namespace Article
 			myCommand.Parameters.Clear();
 			myCommand.Parameters.AddWithValue("?",Newpass);
 			myCommand.Parameters.AddWithValue("?",Name);
+			ConnOpen();
 			myCommand.ExecuteNonQuery();
 
 			myLabel.Text="密码修改成功，请回<a href='default.aspx'>首页</a>登陆。";
