@@ -131,8 +131,7 @@ create table [admin] (
   nclassids varchar(255) collate nocase,
   addnum int not null default 0,
   remarks varchar(100) collate nocase,
-  email varchar(100) collate nocase,
-  power varchar(255) collate nocase
+  email varchar(100) collate nocase
 );
 
 create table [member] (

@@ -202,6 +202,25 @@ namespace Article.Tests
 			return body;
 		}
 
+		/// <summary>The cookie admin_login.aspx writes for an administrator: user name and MD5 password.</summary>
+		public void LogInAdmin(string username, string password)
+		{
+			string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "");
+			Cookies.Add(new Uri(baseUrl), new Cookie("news_admin", "username=" + username + "&password=" + hash, "/"));
+		}
+
+		/// <summary>Clicks a link button of a grid row: the __doPostBack target written after <paramref name="rowText"/>.</summary>
+		public HttpResponseMessage Click(string path, string page, string rowText, string linkText)
+		{
+			int at = page.IndexOf(rowText);
+			if (at < 0) throw new Exception(rowText + " not on the page");
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(page.Substring(at),
+				"__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">" + linkText + "<|__doPostBack\\('([^']+)',''\\)\">" + linkText + "<");
+			if (!m.Success) throw new Exception(linkText + " not found after " + rowText);
+			string target = m.Groups[1].Success && m.Groups[1].Value != "" ? m.Groups[1].Value : m.Groups[2].Value;
+			return PostBack(path, page, new Dictionary<string, string> { { "__EVENTTARGET", target }, { "__EVENTARGUMENT", "" } });
+		}
+
 		/// <summary>Posts a form as the page posts back: its hidden fields with the given values.</summary>
 		public HttpResponseMessage PostBack(string path, string page, IDictionary<string, string> values)
 		{

@@ -46,7 +46,7 @@ namespace Article.Admin
 			
 			DataSet ds = new DataSet();
 			
-			myCommand.CommandText = "select username, power, classids from admin where id=" + id;
+			myCommand.CommandText = "select username, popedom, classids from admin where id=" + id;
 			myAdapter.Fill(ds, "admin");
 			if(ds.Tables["admin"].Rows.Count > 0)
 			{
@@ -205,7 +205,7 @@ namespace Article.Admin
 				else
 					classids = Request.Form["classids"];
 				
-				myCommand.CommandText = "update admin set power=?,classids=? where id=" + id;
+				myCommand.CommandText = "update admin set popedom=?,classids=? where id=" + id;
 				myCommand.Parameters.Clear();
 				myCommand.Parameters.AddWithValue("@power", power);
 				myCommand.Parameters.AddWithValue("@classids", classids);

@@ -74,12 +74,12 @@ namespace Article.Admin {
 
 					myCommand.CommandText=sql;
 					myCommand.ExecuteNonQuery();
-					HttpCookie username_c=new HttpCookie("username", Username.Text);
+					HttpCookie username_c=new HttpCookie("news_admin");
 					username_c.Expires=DateTime.Now.AddHours(1);
+					username_c.Path=Request.ApplicationPath;
+					username_c["username"]=Username_C;
+					username_c["password"]=newpsw;
 					Response.Cookies.Add(username_c);
-					HttpCookie password_c=new HttpCookie("password", newpsw);
-					password_c.Expires=DateTime.Now.AddHours(1);
-					Response.Cookies.Add(password_c);
 					myLabel.Text="修改成功";
 				}
 			}
