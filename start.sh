@@ -10,6 +10,7 @@ fastcgi=${FASTCGI_PORT:-9000}
 temp=$(mktemp -d)
 
 dotnet build Article.csproj -nologo -v q
+mkdir -p "$root/upload"
 [ -f "$root/dvnews.db" ] || sqlite3 "$root/dvnews.db" < "$root/schema.sql"
 sed -e "s|@ROOT@|$root|g" -e "s|@TEMP@|$temp|g" -e "s|@PORT@|$port|g" -e "s|@FASTCGI@|$fastcgi|g" host/nginx.conf > "$temp/nginx.conf"
 

@@ -33,6 +33,7 @@ namespace Article.Tests
 			Root = Path.Combine(temp, "web");
 			CopyFolder(Path.Combine(repo, "web"), Root);
 			File.Delete(Path.Combine(Root, "dvnews.db"));
+			Directory.CreateDirectory(Path.Combine(Root, "upload"));
 			Run("sqlite3", Path.Combine(Root, "dvnews.db"), File.ReadAllText(Path.Combine(Root, "schema.sql"))
 				+ File.ReadAllText(Path.Combine(repo, "tests", "Article.Tests", "Seed.sql")));
 
@@ -69,7 +70,7 @@ namespace Article.Tests
 			return new Browser(BaseUrl);
 		}
 
-		/// <summary>Sets one element of config.cs; the site reads it again at its next request.</summary>
+		/// <summary>Sets one element of config.cs, then clears the site's cache from admin_config.aspx so that it reads it again.</summary>
 		public void SetConfig(string name, string value)
 		{
 			string path = Path.Combine(Root, "config.cs");
@@ -77,6 +78,10 @@ namespace Article.Tests
 			xml = System.Text.RegularExpressions.Regex.Replace(xml, "<" + name + ">[^<]*</" + name + ">|<" + name + " />",
 				"<" + name + ">" + WebUtility.HtmlEncode(value) + "</" + name + ">");
 			File.WriteAllText(path, xml);
+			if (BaseUrl == null) return;
+			Browser admin = NewBrowser();
+			admin.LogInAdmin("admin", "admin");
+			Browser.Body(admin.PostBack("admin_config.aspx", admin.Get("admin_config.aspx"), new Dictionary<string, string> { { "Clear", "清除缓存" } }));
 		}
 
 		public int Execute(string sql)
@@ -230,6 +235,11 @@ namespace Article.Tests
 				form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
 			foreach (KeyValuePair<string, string> kv in values) form[kv.Key] = kv.Value;
 			return Post(path, form);
+		}
+
+		public HttpResponseMessage PostMultipart(string path, MultipartFormDataContent form)
+		{
+			return client.PostAsync(baseUrl + path, form).Result;
 		}
 
 		public HttpResponseMessage Post(string path, IDictionary<string, string> form)

@@ -95,7 +95,7 @@ namespace Article.Admin
             myCommand.Parameters.Clear();
             if(keyword!="" && where!="")
             {
-                myCommand.CommandText="select count(*)  from remark where "+Talradex.Encode.Encode.SqlEncode(where)+" like ?";
+                myCommand.CommandText="select count(*)  from remark where articleid="+articleid+" and "+Talradex.Encode.Encode.SqlEncode(where)+" like ?";
                 myCommand.Parameters.AddWithValue("@keyword",pattern);
                 myLabel.Text="搜索 <b>"+keyword+"</b> 的结果";
                 myLabel.Visible=true;

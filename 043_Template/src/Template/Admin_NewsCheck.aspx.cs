@@ -306,7 +306,6 @@ namespace Article.Admin{
 		}
 		public string TitleUrl(string title, int id, bool imgnews, bool headline, int classid, int nclassid,int userid,string permitGroups)
 		{
-			title=HttpUtility.HtmlEncode(title);
 			if (user.ID==userid || (user.HavePopedom(user.Popedom,"chknews") && (user.HavePopedom(user.Classids,classid.ToString()) || user.HavePopedom(user.Nclassids,nclassid.ToString()))) )
 				title="<img src=pic/canedit.gif align=absmiddle > <a href=admin_articleEdit.aspx?ncid="+id+">"+title+"</a>";
 			else title="<img src=pic/cantedit.gif align=absmiddle> "+title;

@@ -182,9 +182,9 @@ namespace Article.Admin
 				img="1";
 			title="'"+Talradex.Encode.Encode.SqlEncode(Server.HtmlEncode(Title.Value))+"'";
 			if(ClearCss.Checked==true)
-				content="'"+Talradex.Encode.Encode.SqlEncode(Talradex.Encode.Encode.ClearCss(Body.Value))+"'";
+				content="'"+Talradex.Encode.Encode.ClearCss(Body.Value).Replace("'","''")+"'";
 			else
-				content="'"+Talradex.Encode.Encode.SqlEncode(Body.Value)+"'";
+				content="'"+Body.Value.Replace("'","''")+"'";
 			classid=ClassID.SelectedItem.Value;
 			nclassid=NClassID.SelectedItem.Value;
 			nkey="'"+Talradex.Encode.Encode.SqlEncode(Server.HtmlEncode(Key.Value))+"'";
@@ -236,7 +236,7 @@ namespace Article.Admin
 			if(Summary.Value=="")
 				summary="null";
 			else
-				summary="'"+Talradex.Encode.Encode.SqlEncode(Summary.Value)+"'";
+				summary="'"+Summary.Value.Replace("'","''")+"'";
 			string groups=GetGroups();
 			if(groups=="")
 				groups="null";

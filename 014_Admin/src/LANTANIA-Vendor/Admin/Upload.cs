@@ -49,7 +49,7 @@ namespace Article.Admin
 					else
 					{
 						//保存上传的文件
-						myFile.PostedFile.SaveAs(MapPath(myConst.UploadPath)+"\\"+tmpFileName+"."+FileExtension);
+						myFile.PostedFile.SaveAs(MapPath(myConst.UploadPath)+"/"+tmpFileName+"."+FileExtension);
 						//上传文件名
                         string UploadFile=myConst.UploadPath+"/"+tmpFileName+"."+FileExtension;
 

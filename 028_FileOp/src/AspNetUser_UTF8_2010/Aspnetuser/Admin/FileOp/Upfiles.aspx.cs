@@ -27,7 +27,7 @@ namespace Article.Admin
 			Pager pager;
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			if (Request.QueryString["file"]!=null)
-				File.Delete(Server.MapPath(myConst.UploadPath)+"\\"+Path.GetFileName(Server.UrlDecode(Request.QueryString["file"])));
+				File.Delete(Server.MapPath(myConst.UploadPath)+"/"+Path.GetFileName(Server.UrlDecode(Request.QueryString["file"])));
 			if(Request.QueryString["page"]!=null)
 				pageid = int.Parse(Request.QueryString["page"]);
 			else

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Article.Tests
+{
+	[Collection("site")]
+	public class AdminNewsTests
+	{
+		private readonly SiteFixture site;
+
+		public AdminNewsTests(SiteFixture site)
+		{
+			this.site = site;
+		}
+
+		private Browser Admin(string name, string password, int flag, string popedom, string classids)
+		{
+			if (name != "admin")
+			{
+				string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password))).Replace("-", "");
+				site.Execute("insert into admin (username, password, flag, popedom, classids) values ('" + name + "', '" + hash + "', " + flag + ", '" + popedom + "', '" + classids + "')");
+			}
+			Browser b = site.NewBrowser();
+			b.LogInAdmin(name, password);
+			return b;
+		}
+
+		private Browser Super()
+		{
+			return Admin("admin", "admin", 1, null, null);
+		}
+
+		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
+		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "")
+		{
+			string page = b.Get("admin_articleAdd.aspx");
+			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
+			return Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> {
+				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", title }, { "TopicID", topicId }, { "Key", "" }, { "Author", "编辑" },
+				{ "Source", "" }, { "TitleImg", "" }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" }, { "Submit", "提交" } }));
+		}
+
+		private long Id(string table, string title)
+		{
+			return (long)site.Scalar("select articleid from " + table + " where title='" + title + "'");
+		}
+
+		[Fact]
+		public void NewsAddedWithAddnchkIsPublished()
+		{
+			Assert.Contains("添加新闻成功", AddNews(Super(), "后台新闻一"));
+			long id = Id("article", "后台新闻一");
+			Browser reader = site.NewBrowser();
+			Assert.Contains("后台新闻一", reader.Get("list.aspx?cid=2"));
+			Assert.Contains("后台新闻一的正文", reader.Get("show.aspx?id=" + id));
+			Assert.Contains("后台新闻一", Super().Get("admin_article.aspx?cid=2"));
+		}
+
+		[Fact]
+		public void NewsAddedWithoutAddnchkWaitsUntilPassed()
+		{
+			Browser clerk = Admin("newsclerk", "pc", 3, "addnews", "2");
+			Assert.Contains("添加新闻成功", AddNews(clerk, "待审新闻一"));
+			Assert.Equal(0L, site.Scalar("select count(*) from article where title='待审新闻一'"));
+			Browser b = Super();
+			string check = b.Get("admin_newsCheck.aspx");
+			Assert.Contains("待审新闻一", check);
+			Browser.Body(b.Click("admin_newsCheck.aspx", check, "待审新闻一", "通过"));
+			Assert.Equal(0L, site.Scalar("select count(*) from article_nc where title='待审新闻一'"));
+			Assert.Contains("待审新闻一的正文", site.NewBrowser().Get("show.aspx?id=" + Id("article", "待审新闻一")));
+		}
+
+		[Fact]
+		public void RightsAndClassesDecideWhatAnAdminMayDo()
+		{
+			Assert.DoesNotContain("ClassID", Admin("noadd2", "p", 3, "remarks", "2").Get("admin_articleAdd.aspx"));
+			Assert.Contains("添加新闻成功", AddNews(Super(), "权限新闻一"));
+			long id = Id("article", "权限新闻一");
+			string listed = Admin("chg1", "p", 3, "chgnews", "1").Get("admin_article.aspx?cid=2");
+			Assert.DoesNotContain("admin_articleEdit.aspx?id=" + id + ">", listed);
+			Assert.Contains("admin_articleEdit.aspx?id=" + id + ">", Admin("chg2", "p", 3, "chgnews", "2").Get("admin_article.aspx?cid=2"));
+			Browser nochk = Admin("chk1", "p", 3, "addnews", "2");
+			AddNews(nochk, "审核权限新闻");
+			Browser.Body(nochk.Click("admin_newsCheck.aspx", Admin("chk2", "p", 3, "chknews", "1").Get("admin_newsCheck.aspx"), "审核权限新闻", "通过"));
+			Assert.Equal(1L, site.Scalar("select count(*) from article_nc where title='审核权限新闻'"));
+		}
+
+		[Fact]
+		public void EditChangesTheTitleShown()
+		{
+			Browser b = Super();
+			AddNews(b, "编辑前标题");
+			long id = Id("article", "编辑前标题");
+			string page = b.Get("admin_articleEdit.aspx?id=" + id);
+			Assert.Contains("value=\"编辑前标题\"", page);
+			string done = Browser.Body(b.PostBack("admin_articleEdit.aspx?id=" + id, page, new Dictionary<string, string> {
+				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", "编辑后标题" }, { "topicid", "0" }, { "Key", "" }, { "Author", "" },
+				{ "Source", "" }, { "TitleImg", "" }, { "Upload", "" }, { "Summary", "" }, { "Body", "<p class=\"x\">正文</p>" }, { "Htmlable", "on" }, { "Submit", "提交" } }));
+			Assert.DoesNotContain("发生错误", done);
+			Assert.Contains("编辑后标题", site.NewBrowser().Get("show.aspx?id=" + id));
+			Assert.Equal("<p class=\"x\">正文</p>", site.Scalar("select content from article where articleid=" + id));
+		}
+
+		[Fact]
+		public void DeleteRemovesTheNewsAndItsComments()
+		{
+			Browser b = Super();
+			AddNews(b, "将删除新闻");
+			long id = Id("article", "将删除新闻");
+			site.Execute("insert into remark (articleid, username, body) values (" + id + ", 'x', '将删除的评论')");
+			string list = b.Get("admin_article.aspx?cid=2");
+			Browser.Body(b.Click("admin_article.aspx?cid=2", list, ">将删除新闻</a>", "删除"));
+			Assert.Equal(0L, site.Scalar("select count(*) from article where articleid=" + id));
+			Assert.Equal(0L, site.Scalar("select count(*) from remark where articleid=" + id));
+		}
+
+		[Fact]
+		public void ATopicIsAddedPickedRenamedAndDeleted()
+		{
+			Browser b = Super();
+			string page = b.Get("admin_topicAdd.aspx");
+			Browser.Body(b.PostBack("admin_topicAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "TopicName", "后台专题" }, { "Submit", "添加" } }));
+			long topic = (long)site.Scalar("select topicid from Atopic where topic='后台专题'");
+			Assert.Contains("javascript:pick(" + topic + ",'后台专题')", b.Get("admin_selTopic.aspx?classid=2&formid=myForm"));
+
+			string list = b.Get("admin_topic.aspx");
+			string edit = Browser.Body(b.Click("admin_topic.aspx", list, "后台专题", "修改"));
+			string box = Regex.Match(Regex.Match(edit, "<input[^>]*value=\"后台专题\"[^>]*>").Value, "name=\"([^\"]+)\"").Groups[1].Value;
+			string update = Regex.Match(edit, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">更新<").Groups[1].Value;
+			Browser.Body(b.PostBack("admin_topic.aspx", edit, new Dictionary<string, string> { { box, "改名专题" }, { "__EVENTTARGET", update }, { "__EVENTARGUMENT", "" } }));
+			Assert.Equal("改名专题", site.Scalar("select topic from Atopic where topicid=" + topic));
+
+			AddNews(b, "专题新闻一", topic.ToString());
+			Assert.Contains("专题新闻一", site.NewBrowser().Get("list.aspx?topicid=" + topic));
+			Assert.Contains("不能删除有新闻的专题", Browser.Body(b.Click("admin_topic.aspx", b.Get("admin_topic.aspx"), "改名专题", "删除")));
+			site.Execute("update Atopic set newsNum=0 where topicid=" + topic);
+			Browser.Body(b.Click("admin_topic.aspx", b.Get("admin_topic.aspx"), "改名专题", "删除"));
+			Assert.Equal(0L, site.Scalar("select count(*) from Atopic where topicid=" + topic));
+		}
+
+		[Fact]
+		public void ACommentIsDeletedFromAdminRemark()
+		{
+			site.Execute("insert into remark (articleid, username, body) values (3, 'y', '后台删除的评论')");
+			Browser b = Super();
+			string list = b.Get("admin_remark.aspx?id=3");
+			Assert.Contains("后台删除的评论", list);
+			string found = b.Get("admin_remark.aspx?id=3&where=body&keyword=" + Uri.EscapeDataString("后台删除"));
+			Assert.Contains("后台删除的评论", found);
+			Assert.DoesNotContain("后台删除的评论", b.Get("admin_remark.aspx?id=3&where=body&keyword=nothing"));
+			Browser.Body(b.Click("admin_remark.aspx?id=3", list, "后台删除的评论", "删除"));
+			Assert.Equal(0L, site.Scalar("select count(*) from remark where body='后台删除的评论'"));
+		}
+
+		[Fact]
+		public void AnUploadLandsInTheFolderIsListedAndDeleted()
+		{
+			Browser b = Super();
+			string page = b.Get("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=1");
+			MultipartFormDataContent form = new MultipartFormDataContent();
+			foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+				form.Add(new StringContent(System.Net.WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+			form.Add(new StringContent("img"), "addto$0");
+			form.Add(new StringContent(""), "aboutfile");
+			form.Add(new StringContent("上传"), "Submit");
+			ByteArrayContent file = new ByteArrayContent(System.Text.Encoding.ASCII.GetBytes("hello upload"));
+			form.Add(file, "myFile", "note.txt");
+			string answer = Browser.Body(b.PostMultipart("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=1", form));
+			string path = Regex.Match(answer, @"upload/temp_\d+\.txt").Value;
+			Assert.True(File.Exists(Path.Combine(site.Root, path)), answer);
+			Assert.Contains("opener.document.myForm.Upload", answer);
+
+			string name = Path.GetFileName(path);
+			Assert.Contains(name, b.Get("admin_upfiles.aspx"));
+			b.Get("admin_upfiles.aspx?file=" + name);
+			Assert.False(File.Exists(Path.Combine(site.Root, path)));
+		}
+	}
+}
