@@ -109,10 +109,10 @@ namespace Article.Admin
 				myRow = myDS.Tables[0].Rows[0];
 				literalTitle.Text = "修改";
 				Submit.Text = "修改";
-				nclassName.Text = myRow["nclass"].ToString();
-				logo.Text = Server.HtmlEncode(myRow["logo"].ToString());
-				newsAd.Text = Server.HtmlEncode(myRow["newsAd"].ToString());
-				headAd.Text = Server.HtmlEncode(myRow["headAd"].ToString());
+				nclassName.Text = Server.HtmlDecode(myRow["nclass"].ToString());
+				logo.Text = myRow["logo"].ToString();
+				newsAd.Text = myRow["newsAd"].ToString();
+				headAd.Text = myRow["headAd"].ToString();
 				for(int i = 0; i < classID.Items.Count; i++)
 				{
  				 if (classID.Items[i].Value == myRow["classid"].ToString())

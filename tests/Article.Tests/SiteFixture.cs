@@ -226,13 +226,38 @@ namespace Article.Tests
 			return PostBack(path, page, new Dictionary<string, string> { { "__EVENTTARGET", target }, { "__EVENTARGUMENT", "" } });
 		}
 
+		/// <summary>What a browser sends of the page's fields: inputs with their values, checked boxes, selected options, text areas.</summary>
+		public static Dictionary<string, string> FormValues(string page)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page, "<input [^>]*>"))
+			{
+				string name = Attribute(m.Value, "name"), type = Attribute(m.Value, "type") ?? "text";
+				if (name == null || type == "submit" || type == "file" || type == "button" || type == "image") continue;
+				if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
+				form[name] = WebUtility.HtmlDecode(Attribute(m.Value, "value") ?? (type == "checkbox" ? "on" : ""));
+			}
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page, "<textarea [^>]*>([^<]*)</textarea>"))
+				form[Attribute(m.Value, "name")] = WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(m.Groups[1].Value, "^\r?\n", ""));
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page, "<select [^>]*>[\\s\\S]*?</select>"))
+			{
+				System.Text.RegularExpressions.Match option = System.Text.RegularExpressions.Regex.Match(m.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+				if (!option.Success) option = System.Text.RegularExpressions.Regex.Match(m.Value, "<option[^>]* value=\"([^\"]*)\"");
+				if (option.Success) form[Attribute(m.Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
+			}
+			return form;
+		}
+
+		private static string Attribute(string tag, string name)
+		{
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+			return m.Success ? m.Groups[1].Value : null;
+		}
+
 		/// <summary>Posts a form as the page posts back: its hidden fields with the given values.</summary>
 		public HttpResponseMessage PostBack(string path, string page, IDictionary<string, string> values)
 		{
-			Dictionary<string, string> form = new Dictionary<string, string>();
-			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page,
-				"<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]+)\"[^>]*value=\"([^\"]*)\""))
-				form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+			Dictionary<string, string> form = FormValues(page);
 			foreach (KeyValuePair<string, string> kv in values) form[kv.Key] = kv.Value;
 			return Post(path, form);
 		}

@@ -103,6 +103,9 @@ namespace Article.Admin
 				style.PicHeadline=dv[0]["PicHeadline"].ToString();
 				style.PicMore=dv[0]["PicMore"].ToString();
 				style.PicNavSeparator=dv[0]["PicNavSeparator"].ToString();
+				style.PicVclassBullet=dv[0]["PicVclassBullet"].ToString();
+				style.PicFlash=dv[0]["PicFlash"].ToString();
+				style.PicDown=dv[0]["PicDown"].ToString();
 			}
 		}
 		private DataTable DTstyle()
@@ -210,6 +213,7 @@ namespace Article.Admin
 					Cache.Remove(CacheName.ClassLastUpdate);
 					Cache.Remove(CacheName.ChildIDs);
 					Cache.Remove(CacheName.TemplateFile);
+					Cache.Remove(CacheName.SearchBar);
 				}
 					break;
 				case "style":
@@ -238,6 +242,7 @@ namespace Article.Admin
 					Cache.Remove(CacheName.ClassLastUpdate);
 					Cache.Remove(CacheName.ChildIDs);
 					Cache.Remove(CacheName.TemplateFile);
+					Cache.Remove(CacheName.SearchBar);
 				}
 					break;
 			}

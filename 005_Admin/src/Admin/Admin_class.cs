@@ -26,7 +26,7 @@ namespace Article.Admin{
 		DataSet DS = new DataSet();
 		myAdapter.Fill(DS,"ANclass");
 		if ((int)DS.Tables[0].Rows[0][0]>0)
-			myLabel.Text="不能删除含有专题的分类，请先删除分类下的专题！";
+			myLabel.Text="不能删除含有二级分类的分类，请先删除分类下的二级分类！";
 		else
 		{
 			myAdapter.SelectCommand.CommandText="select count(*) from article where classid="+(int)MyDataGrid.DataKeys[e.Item.ItemIndex];

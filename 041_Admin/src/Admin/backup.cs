@@ -35,7 +35,7 @@ namespace Article.Admin
                 // reguler express
                 string path = BackName.Text;
                 
-                Regex regex = new Regex("^[a-zA-Z]:\\\\");
+                Regex regex = new Regex("^/");
                 Match match;
                 match = regex.Match(path);	
                 if (!match.Success) 
@@ -63,7 +63,7 @@ namespace Article.Admin
                 // reguler express
                 string path = BackUploadPath.Text;
                 
-                Regex regex = new Regex("^[a-zA-Z]:\\\\");
+                Regex regex = new Regex("^/");
                 Match match;
                 match = regex.Match(path);	
                 if (!match.Success) 
@@ -72,12 +72,12 @@ namespace Article.Admin
                 try
                 {
                     // 源目录
-                    string[] FilenameList = Directory.GetFiles(MapPath("") + @"\upload");
+                    string[] FilenameList = Directory.GetFiles(MapPath("") + "/upload");
                     foreach (string tmpFilename in FilenameList) 
                     {
                         // 判断指定文件是否存在.	
                         if(File.Exists(tmpFilename))
-                            File.Copy(tmpFilename , path + @"\" + Path.GetFileName(tmpFilename), true);
+                            File.Copy(tmpFilename , path + "/" + Path.GetFileName(tmpFilename), true);
                     }
                     myLabel.Text = "<br>上传文件备份成功!";
                 }
