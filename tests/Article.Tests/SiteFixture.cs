@@ -243,7 +243,7 @@ namespace Article.Tests
 			{
 				System.Text.RegularExpressions.Match option = System.Text.RegularExpressions.Regex.Match(m.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
 				if (!option.Success) option = System.Text.RegularExpressions.Regex.Match(m.Value, "<option[^>]* value=\"([^\"]*)\"");
-				if (option.Success) form[Attribute(m.Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
+				if (option.Success && Attribute(m.Value, "name") != null) form[Attribute(m.Value, "name")] = WebUtility.HtmlDecode(option.Groups[1].Value);
 			}
 			return form;
 		}

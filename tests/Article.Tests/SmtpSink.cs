@@ -88,22 +88,26 @@ namespace Article.Tests
 				text.Append("\n").Append(Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[1].Value)));
 			foreach (Match m in Regex.Matches(raw, @"Content-Transfer-Encoding: base64\n(?:[^\n]+\n)*\n((?:[A-Za-z0-9+/=]+\n)+)", RegexOptions.IgnoreCase))
 				text.Append("\n").Append(Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[1].Value.Replace("\n", ""))));
+			foreach (Match m in Regex.Matches(raw, @"=\?utf-8\?Q\?([^?]+)\?=", RegexOptions.IgnoreCase))
+				text.Append("\n").Append(QuotedPrintable(m.Groups[1].Value.Replace('_', ' ')));
 			foreach (Match m in Regex.Matches(raw, @"Content-Transfer-Encoding: quoted-printable\n(?:[^\n]+\n)*\n([\s\S]*?)(\n--|$)", RegexOptions.IgnoreCase))
-			{
-				string qp = m.Groups[1].Value.Replace("=\n", "");
-				List<byte> bytes = new List<byte>();
-				for (int i = 0; i < qp.Length; i++)
-				{
-					if (qp[i] == '=' && i + 2 < qp.Length && Uri.IsHexDigit(qp[i + 1]) && Uri.IsHexDigit(qp[i + 2]))
-					{
-						bytes.Add(Convert.ToByte(qp.Substring(i + 1, 2), 16));
-						i += 2;
-					}
-					else bytes.AddRange(Encoding.UTF8.GetBytes(qp[i].ToString()));
-				}
-				text.Append("\n").Append(Encoding.UTF8.GetString(bytes.ToArray()));
-			}
+				text.Append("\n").Append(QuotedPrintable(m.Groups[1].Value.Replace("=\n", "")));
 			return text.ToString();
+		}
+
+		private static string QuotedPrintable(string qp)
+		{
+			List<byte> bytes = new List<byte>();
+			for (int i = 0; i < qp.Length; i++)
+			{
+				if (qp[i] == '=' && i + 2 < qp.Length && Uri.IsHexDigit(qp[i + 1]) && Uri.IsHexDigit(qp[i + 2]))
+				{
+					bytes.Add(Convert.ToByte(qp.Substring(i + 1, 2), 16));
+					i += 2;
+				}
+				else bytes.AddRange(Encoding.UTF8.GetBytes(qp[i].ToString()));
+			}
+			return Encoding.UTF8.GetString(bytes.ToArray());
 		}
 
 		public void Dispose()

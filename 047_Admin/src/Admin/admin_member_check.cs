@@ -127,7 +127,7 @@ namespace Article.Admin
 			{
 				myReader.Close();
 				myLabel.Visible = true;
-				myLabel.Text = lang["member_exist"].ToString();
+				myLabel.Text = lang["member_not_exist"].ToString();
 				return;
 			}
 			name.Text = myReader["name"].ToString();
@@ -304,9 +304,9 @@ namespace Article.Admin
 				myCommand.CommandText = "update const set memberNum=memberNum+1, ncmemberNum=ncMemberNum-1";
 				myCommand.ExecuteNonQuery();
 
-				if (myRow["groupid"].ToString()!="")
+				if (groupList!="")
 				{
-					myCommand.CommandText = "update groups set membernum=membernum+1 where id in(" + myRow["groupid"].ToString() + ")";
+					myCommand.CommandText = "update groups set membernum=membernum+1 where id in(" + groupList + ")";
 					myCommand.ExecuteNonQuery();
 				}
 

@@ -60,7 +60,7 @@ namespace Article.Admin
 				OleDbDataReader myReader=myCmd.ExecuteReader();
 				if(myReader.Read())
 				{
-					groupid=(int)myReader["groupid"];
+					int.TryParse(myReader["groupid"].ToString().Split(',')[0], out groupid);
 					for(int i=0;i<dvGroup.Count;i++)
 						if((int)dvGroup[i]["id"]==groupid)
 						{
@@ -77,7 +77,7 @@ namespace Article.Admin
 		{
 			myLabel.Visible=true;
 			string strSQL,UserPassword="",UserName,UserMail,UserMemo;
-			int intGroup=0,intGroupID;
+			string intGroup="";int intGroupID;
 			int theID=(int)MyDataGrid.DataKeys[e.Item.ItemIndex];
 			UserName=((System.Web.UI.WebControls.TextBox)(e.Item.FindControl("Membername"))).Text.Replace("'","");
 			UserPassword=((System.Web.UI.WebControls.TextBox)(e.Item.FindControl("Password"))).Text;
@@ -106,7 +106,7 @@ namespace Article.Admin
 					myLabel.Text="会员 "+UserName+" 不存在！";
 				else
 				{
-					intGroup=(int)ds.Tables["groupid"].Rows[0]["groupid"];
+					intGroup=ds.Tables["groupid"].Rows[0]["groupid"].ToString();
 					strSQL="update member set name=?,";
 					if(UserPassword!="")
 						strSQL+="[password]=?,";
@@ -120,7 +120,7 @@ namespace Article.Admin
 						strSQL+="null";
 					else
 						strSQL+="?";
-					strSQL+=", groupid="+intGroupID;
+					strSQL+=", groupid='"+intGroupID+"'";
 					strSQL+=" where id="+theID;
 
 					try{
@@ -136,9 +136,9 @@ namespace Article.Admin
 						myUpdateCmd.ExecuteNonQuery();
 						myUpdateCmd.Parameters.Clear();
 
-						if(intGroup!=intGroupID)
+						if(intGroup!=intGroupID.ToString())
 						{
-							myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id="+intGroup;
+							myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
 							myUpdateCmd.ExecuteNonQuery();
 							myUpdateCmd.CommandText="update groups set membernum=membernum+1 where id="+intGroupID;
 							myUpdateCmd.ExecuteNonQuery();
@@ -158,13 +158,13 @@ namespace Article.Admin
 		public void MyDataGrid_Delete(Object sender,System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
 			string strSQL="select groupid from member where id="+MyDataGrid.DataKeys[e.Item.ItemIndex];
-			int intGroup;
+			string intGroup;
 			OleDbConnection myConn=new OleDbConnection(myConst.ConnString);
 			OleDbCommand myCmd=new OleDbCommand(strSQL,myConn);
 			myConn.Open();
 			OleDbDataReader myReader=myCmd.ExecuteReader();
 			if(myReader.Read())
-				intGroup=(int)myReader["groupid"];
+				intGroup=myReader["groupid"].ToString();
 			else
 			{
 				myLabel.Text="<br>本会员已不存在";
@@ -183,7 +183,7 @@ namespace Article.Admin
 				myLabel.Visible=true;
 				myCmd.CommandText="update const set membernum=membernum-1";
 				myCmd.ExecuteNonQuery();
-				myCmd.CommandText="update groups set membernum=membernum-1 where id="+intGroup;
+				myCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
 				myCmd.ExecuteNonQuery();
 			}
 			catch(Exception exc)
