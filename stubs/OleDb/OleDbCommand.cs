@@ -83,14 +83,14 @@ namespace System.Data.OleDb
 			if (connection == null || connection.Inner == null)
 				throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is closed.");
 			int placeholders;
-			string sql = JetSql.Translate(commandText, out placeholders);
+			string ddl = JetDdl.Translate(commandText, connection.Inner);
+			string sql = JetSql.Translate(ddl ?? commandText, out placeholders);
 			SqliteCommand cmd = connection.Inner.CreateCommand();
 			cmd.CommandText = sql;
+			if (placeholders > parameters.Count)
+				throw new InvalidOperationException("No value given for one or more required parameters.");
 			for (int i = 0; i < placeholders; i++)
-			{
-				object value = i < parameters.Count ? parameters[i].Value : null;
-				cmd.Parameters.Add(new SqliteParameter("@p" + i, JetSql.ToSqlite(value)));
-			}
+				cmd.Parameters.Add(new SqliteParameter("@p" + i, JetSql.ToSqlite(parameters[i].Value)));
 			return cmd;
 		}
 

@@ -4,6 +4,8 @@ using Xunit;
 using EncodeText = Talradex.Encode.Encode;
 using TimeText = Talradex.Time.Time;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Article.Tests
 {
 	public class PagerTests

@@ -24,7 +24,10 @@ namespace Article.Tests
 		private readonly string temp;
 		private readonly List<Process> processes = new List<Process>();
 
-		public SiteFixture()
+		public SiteFixture() : this("dvnews.db", "default.aspx") { }
+
+		/// <summary>A site whose config.cs names <paramref name="dbname"/>; <paramref name="firstPage"/> is requested until it answers.</summary>
+		protected SiteFixture(string dbname, string firstPage)
 		{
 			string repo = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(repo, "Article.csproj")))
@@ -38,6 +41,7 @@ namespace Article.Tests
 				+ File.ReadAllText(Path.Combine(repo, "tests", "Article.Tests", "Seed.sql")));
 
 			SetConfig("smtpServer", "127.0.0.1:" + Mail.Port);
+			SetConfig("dbname", dbname);
 			int port = FreePort(), fastcgi = FreePort();
 			string conf = File.ReadAllText(Path.Combine(repo, "host", "nginx.conf"))
 				.Replace("@ROOT@", Root).Replace("@TEMP@", temp)
@@ -56,7 +60,7 @@ namespace Article.Tests
 					using (HttpClient c = new HttpClient())
 					{
 						c.Timeout = TimeSpan.FromSeconds(120);
-						if (c.GetAsync(BaseUrl + "default.aspx").Result.StatusCode == HttpStatusCode.OK) break;
+						if (c.GetAsync(BaseUrl + firstPage).Result.StatusCode == HttpStatusCode.OK) break;
 					}
 				}
 				catch (Exception) { if (DateTime.Now > until) throw; }
@@ -171,6 +175,15 @@ namespace Article.Tests
 
 	[CollectionDefinition("site")]
 	public class SiteCollection : ICollectionFixture<SiteFixture> { }
+
+	/// <summary>A second site for the database tools: its config.cs names tool.db, the database each tool converts.</summary>
+	public class ToolSiteFixture : SiteFixture
+	{
+		public ToolSiteFixture() : base("tool.db", "Upgrade.aspx") { }
+	}
+
+	[CollectionDefinition("tools")]
+	public class ToolCollection : ICollectionFixture<ToolSiteFixture> { }
 
 	/// <summary>Requests with a cookie container, as a browser sends them.</summary>
 	public class Browser
