@@ -15,19 +15,6 @@ namespace Article.Tests
 			this.site = site;
 		}
 
-		private Browser Admin(string name = "admin", string password = "admin")
-		{
-			Browser b = site.NewBrowser();
-			b.LogInAdmin(name, password);
-			return b;
-		}
-
-		private void AddAdmin(string name, string password, int flag, string popedom)
-		{
-			string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password))).Replace("-", "");
-			site.Execute("insert into admin (username, password, flag, popedom) values ('" + name + "', '" + hash + "', " + flag + ", " + (popedom == null ? "null" : "'" + popedom + "'") + ")");
-		}
-
 		[Fact]
 		public void LoginRefusesAWrongVerifyCode()
 		{
@@ -53,7 +40,7 @@ namespace Article.Tests
 		[Fact]
 		public void FramesAnswerASuperAdminAndNobodyElse()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			Assert.Contains("admin_left.aspx", b.Get("admin_main.htm"));
 			Assert.Contains("href=\"admin_user.aspx\"", b.Get("admin_left.aspx"));
 			Assert.Contains("后台管理", b.Get("admin_top.aspx"));
@@ -61,14 +48,13 @@ namespace Article.Tests
 			Browser nobody = site.NewBrowser();
 			Assert.DoesNotContain("admin_user.aspx", nobody.Get("admin_left.aspx"));
 			Assert.DoesNotContain("欢迎", nobody.Get("admin_main.aspx"));
-			Assert.DoesNotContain("欢迎", Admin("admin", "wrong").Get("admin_main.aspx"));
+			Assert.DoesNotContain("欢迎", site.Admin("admin", "wrong").Get("admin_main.aspx"));
 		}
 
 		[Fact]
 		public void ChangingThePasswordKeepsTheAdminLoggedIn()
 		{
-			AddAdmin("editor1", "old", 2, null);
-			Browser b = Admin("editor1", "old");
+			Browser b = site.AddAdmin("editor1", "old", 2, null);
 			string page = b.Get("admin_change.aspx");
 			string done = Browser.Body(b.PostBack("admin_change.aspx", page, new Dictionary<string, string> {
 				{ "Username", "editor1" }, { "Email", "e1@example.com" }, { "Password", "new" }, { "oldPassword", "old" }, { "Submit", "修改" } }));
@@ -80,7 +66,7 @@ namespace Article.Tests
 		[Fact]
 		public void AddAndDeleteAnAdmin()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			string page = b.Get("admin_userAdd.aspx");
 			string done = Browser.Body(b.PostBack("admin_userAdd.aspx", page, new Dictionary<string, string> {
 				{ "Username", "clerk1" }, { "Password", "pc" }, { "Password1", "pc" }, { "UserClass", "3" }, { "Email", "" }, { "Remarks", "" }, { "Submit", "添加" } }));
@@ -89,7 +75,7 @@ namespace Article.Tests
 			Assert.Equal(3L, Convert.ToInt64(site.Scalar("select flag from admin where username='clerk1'")));
 			Assert.Contains("已经有人使用", Browser.Body(b.PostBack("admin_userAdd.aspx", page, new Dictionary<string, string> {
 				{ "Username", "CLERK1" }, { "Password", "pc" }, { "Password1", "pc" }, { "UserClass", "3" }, { "Submit", "添加" } })));
-			Assert.Contains("欢迎 clerk1", Admin("clerk1", "pc").Get("admin_main.aspx"));
+			Assert.Contains("欢迎 clerk1", site.Admin("clerk1", "pc").Get("admin_main.aspx"));
 
 			string list = b.Get("admin_user.aspx");
 			Assert.Contains("clerk1", list);
@@ -101,11 +87,10 @@ namespace Article.Tests
 		[Fact]
 		public void RightsSetOnPopedomAreGranted()
 		{
-			AddAdmin("clerk2", "p2", 3, null);
-			Browser clerk = Admin("clerk2", "p2");
+			Browser clerk = site.AddAdmin("clerk2", "p2", 3, null);
 			Assert.DoesNotContain("admin_articleAdd.aspx", clerk.Get("admin_left.aspx"));
 			long id = (long)site.Scalar("select id from admin where username='clerk2'");
-			Browser b = Admin();
+			Browser b = site.Admin();
 			Assert.Contains("name=popedom value=addnews", b.Get("admin_popedom.aspx?id=" + id).Replace("'", "").Replace("\"", ""));
 			Browser.Body(b.Post("admin_popedom.aspx", new Dictionary<string, string> { { "id", id.ToString() }, { "popedom", "addnews,remarks" }, { "classids", "1" } }));
 			Assert.Equal("addnews,remarks", site.Scalar("select popedom from admin where id=" + id));
@@ -117,18 +102,18 @@ namespace Article.Tests
 		[Fact]
 		public void RightsSetOnPowerAreTheOnesUsersReads()
 		{
-			AddAdmin("clerk3", "p3", 3, null);
+			site.AddAdmin("clerk3", "p3", 3, null);
 			long id = (long)site.Scalar("select id from admin where username='clerk3'");
-			Browser b = Admin();
+			Browser b = site.Admin();
 			Assert.Contains("value='remarks'", b.Get("admin_power.aspx?id=" + id));
 			Assert.Contains("权限设置成功", Browser.Body(b.Post("admin_power.aspx", new Dictionary<string, string> { { "id", id.ToString() }, { "power", "remarks" }, { "classids", "2" } })));
-			Assert.Contains("admin_remark.aspx", Admin("clerk3", "p3").Get("admin_left.aspx"));
+			Assert.Contains("admin_remark.aspx", site.Admin("clerk3", "p3").Get("admin_left.aspx"));
 		}
 
 		[Fact]
 		public void AddRenameAndDeleteAGroup()
 		{
-			Browser b = Admin();
+			Browser b = site.Admin();
 			string page = b.Get("admin_groupAdd.aspx");
 			Browser.Body(b.PostBack("admin_groupAdd.aspx", page, new Dictionary<string, string> { { "Groupname", "贵宾组" }, { "Remarks", "贵宾" }, { "Submit", "添加" } }));
 			Assert.Equal(1L, site.Scalar("select count(*) from groups where name='贵宾组'"));

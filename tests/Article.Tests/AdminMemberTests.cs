@@ -15,25 +15,13 @@ namespace Article.Tests
 			this.site = site;
 		}
 
-		private Browser Super()
-		{
-			Browser b = site.NewBrowser();
-			b.LogInAdmin("admin", "admin");
-			return b;
-		}
-
-		private string Post(Browser b, string path, Dictionary<string, string> values)
-		{
-			return Browser.Body(b.PostBack(path, b.Get(path), values));
-		}
-
 		[Fact]
 		public void AMemberEditedIntoAGroupShowsItAndDeletedIsGone()
 		{
 			site.Execute("insert into groups (id, name) values (30, '编辑组')");
 			site.Execute("insert into member (name, password, email, groupid) values ('groupee', 'X', 'g@example.com', '1')");
 			site.Execute("update groups set memberNum=1 where id=1; update [const] set memberNum=memberNum+1");
-			Browser b = Super();
+			Browser b = site.Admin();
 			string list = b.Get("admin_member.aspx?where=name&keyword=groupee");
 			Assert.Contains("普通会员", list);
 			string edit = Browser.Body(b.Click("admin_member.aspx?where=name&keyword=groupee", list, "groupee", "修改"));
@@ -69,7 +57,7 @@ namespace Article.Tests
 			site.SetConfig("memberCheck", "true");
 			try { Assert.Contains("请等待管理员审核", MemberTests.Register(site.NewBrowser(), "pending1", "pp", "pending1@example.com")); }
 			finally { site.SetConfig("memberCheck", "false"); }
-			Browser b = Super();
+			Browser b = site.Admin();
 			long id = (long)site.Scalar("select id from member_nc where name='pending1'");
 			Assert.Contains("pending1@example.com", b.Get("admin_member_ncView.aspx?id=" + id));
 			Assert.Contains("审核通过", PassPending(b, "pending1"));
@@ -85,7 +73,7 @@ namespace Article.Tests
 			finally { site.SetConfig("memberCheck", "false"); }
 			site.SetConfig("memberRegVerifyMail", "true");
 			int mails = site.Mail.Count;
-			try { Assert.Contains("审核通过，激活码已发送", PassPending(Super(), "pending2")); }
+			try { Assert.Contains("审核通过，激活码已发送", PassPending(site.Admin(), "pending2")); }
 			finally { site.SetConfig("memberRegVerifyMail", "false"); }
 			string code = (string)site.Scalar("select activecode from member_nc where name='pending2'");
 			string mail = site.Mail.Message(mails + 1);
@@ -96,13 +84,13 @@ namespace Article.Tests
 		[Fact]
 		public void AMemberIsAddedThenEdited()
 		{
-			Browser b = Super();
-			string done = Post(b, "admin_memberadd.aspx", new Dictionary<string, string> {
+			Browser b = site.Admin();
+			string done = b.Submit("admin_memberadd.aspx", new Dictionary<string, string> {
 				{ "name", "added1" }, { "password", "pa" }, { "email", "added1@example.com" }, { "question", "q" }, { "answer", "a" }, { "groupid$0", "1" }, { "btPost", "添加" } });
 			Assert.DoesNotContain("保存失败", done);
 			long id = (long)site.Scalar("select id from member where name='added1'");
 			Assert.Equal("1", site.Scalar("select groupid from member where id=" + id));
-			Post(b, "admin_memberadd.aspx?id=" + id, new Dictionary<string, string> { { "email", "edited1@example.com" }, { "btPost", "修改" } });
+			b.Submit("admin_memberadd.aspx?id=" + id, new Dictionary<string, string> { { "email", "edited1@example.com" }, { "btPost", "修改" } });
 			Assert.Equal("edited1@example.com", site.Scalar("select email from member where id=" + id));
 			Assert.Contains("登录成功", MemberTests.Login(site.NewBrowser(), "added1", "pa"));
 		}
@@ -110,7 +98,7 @@ namespace Article.Tests
 		[Fact]
 		public void SendMailDeliversTheHtmlBody()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			b.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1)";
 			string page = b.Get("admin_sendmail.aspx?mailto=friend2@example.com");
 			Assert.Contains("WBTB_InitDocument('MailBody'", page);

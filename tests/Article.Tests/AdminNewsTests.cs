@@ -17,23 +17,6 @@ namespace Article.Tests
 			this.site = site;
 		}
 
-		private Browser Admin(string name, string password, int flag, string popedom, string classids)
-		{
-			if (name != "admin")
-			{
-				string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password))).Replace("-", "");
-				site.Execute("insert into admin (username, password, flag, popedom, classids) values ('" + name + "', '" + hash + "', " + flag + ", '" + popedom + "', '" + classids + "')");
-			}
-			Browser b = site.NewBrowser();
-			b.LogInAdmin(name, password);
-			return b;
-		}
-
-		private Browser Super()
-		{
-			return Admin("admin", "admin", 1, null, null);
-		}
-
 		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
 		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "")
 		{
@@ -52,21 +35,21 @@ namespace Article.Tests
 		[Fact]
 		public void NewsAddedWithAddnchkIsPublished()
 		{
-			Assert.Contains("添加新闻成功", AddNews(Super(), "后台新闻一"));
+			Assert.Contains("添加新闻成功", AddNews(site.Admin(), "后台新闻一"));
 			long id = Id("article", "后台新闻一");
 			Browser reader = site.NewBrowser();
 			Assert.Contains("后台新闻一", reader.Get("list.aspx?cid=2"));
 			Assert.Contains("后台新闻一的正文", reader.Get("show.aspx?id=" + id));
-			Assert.Contains("后台新闻一", Super().Get("admin_article.aspx?cid=2"));
+			Assert.Contains("后台新闻一", site.Admin().Get("admin_article.aspx?cid=2"));
 		}
 
 		[Fact]
 		public void NewsAddedWithoutAddnchkWaitsUntilPassed()
 		{
-			Browser clerk = Admin("newsclerk", "pc", 3, "addnews", "2");
+			Browser clerk = site.AddAdmin("newsclerk", "pc", 3, "addnews", "2");
 			Assert.Contains("添加新闻成功", AddNews(clerk, "待审新闻一"));
 			Assert.Equal(0L, site.Scalar("select count(*) from article where title='待审新闻一'"));
-			Browser b = Super();
+			Browser b = site.Admin();
 			string check = b.Get("admin_newsCheck.aspx");
 			Assert.Contains("待审新闻一", check);
 			Browser.Body(b.Click("admin_newsCheck.aspx", check, "待审新闻一", "通过"));
@@ -77,22 +60,22 @@ namespace Article.Tests
 		[Fact]
 		public void RightsAndClassesDecideWhatAnAdminMayDo()
 		{
-			Assert.DoesNotContain("ClassID", Admin("noadd2", "p", 3, "remarks", "2").Get("admin_articleAdd.aspx"));
-			Assert.Contains("添加新闻成功", AddNews(Super(), "权限新闻一"));
+			Assert.DoesNotContain("ClassID", site.AddAdmin("noadd2", "p", 3, "remarks", "2").Get("admin_articleAdd.aspx"));
+			Assert.Contains("添加新闻成功", AddNews(site.Admin(), "权限新闻一"));
 			long id = Id("article", "权限新闻一");
-			string listed = Admin("chg1", "p", 3, "chgnews", "1").Get("admin_article.aspx?cid=2");
+			string listed = site.AddAdmin("chg1", "p", 3, "chgnews", "1").Get("admin_article.aspx?cid=2");
 			Assert.DoesNotContain("admin_articleEdit.aspx?id=" + id + ">", listed);
-			Assert.Contains("admin_articleEdit.aspx?id=" + id + ">", Admin("chg2", "p", 3, "chgnews", "2").Get("admin_article.aspx?cid=2"));
-			Browser nochk = Admin("chk1", "p", 3, "addnews", "2");
+			Assert.Contains("admin_articleEdit.aspx?id=" + id + ">", site.AddAdmin("chg2", "p", 3, "chgnews", "2").Get("admin_article.aspx?cid=2"));
+			Browser nochk = site.AddAdmin("chk1", "p", 3, "addnews", "2");
 			AddNews(nochk, "审核权限新闻");
-			Browser.Body(nochk.Click("admin_newsCheck.aspx", Admin("chk2", "p", 3, "chknews", "1").Get("admin_newsCheck.aspx"), "审核权限新闻", "通过"));
+			Browser.Body(nochk.Click("admin_newsCheck.aspx", site.AddAdmin("chk2", "p", 3, "chknews", "1").Get("admin_newsCheck.aspx"), "审核权限新闻", "通过"));
 			Assert.Equal(1L, site.Scalar("select count(*) from article_nc where title='审核权限新闻'"));
 		}
 
 		[Fact]
 		public void EditChangesTheTitleShown()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			AddNews(b, "编辑前标题");
 			long id = Id("article", "编辑前标题");
 			string page = b.Get("admin_articleEdit.aspx?id=" + id);
@@ -108,7 +91,7 @@ namespace Article.Tests
 		[Fact]
 		public void DeleteRemovesTheNewsAndItsComments()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			AddNews(b, "将删除新闻");
 			long id = Id("article", "将删除新闻");
 			site.Execute("insert into remark (articleid, username, body) values (" + id + ", 'x', '将删除的评论')");
@@ -121,7 +104,7 @@ namespace Article.Tests
 		[Fact]
 		public void ATopicIsAddedPickedRenamedAndDeleted()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			string page = b.Get("admin_topicAdd.aspx");
 			Browser.Body(b.PostBack("admin_topicAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "TopicName", "后台专题" }, { "Submit", "添加" } }));
 			long topic = (long)site.Scalar("select topicid from Atopic where topic='后台专题'");
@@ -146,7 +129,7 @@ namespace Article.Tests
 		public void ACommentIsDeletedFromAdminRemark()
 		{
 			site.Execute("insert into remark (articleid, username, body) values (3, 'y', '后台删除的评论')");
-			Browser b = Super();
+			Browser b = site.Admin();
 			string list = b.Get("admin_remark.aspx?id=3");
 			Assert.Contains("后台删除的评论", list);
 			string found = b.Get("admin_remark.aspx?id=3&where=body&keyword=" + Uri.EscapeDataString("后台删除"));
@@ -159,7 +142,7 @@ namespace Article.Tests
 		[Fact]
 		public void AnUploadLandsInTheFolderIsListedAndDeleted()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			string page = b.Get("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=1");
 			MultipartFormDataContent form = new MultipartFormDataContent();
 			foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))

@@ -16,22 +16,10 @@ namespace Article.Tests
 			this.site = site;
 		}
 
-		private Browser Super()
-		{
-			Browser b = site.NewBrowser();
-			b.LogInAdmin("admin", "admin");
-			return b;
-		}
-
-		private string Post(Browser b, string path, Dictionary<string, string> values)
-		{
-			return Browser.Body(b.PostBack(path, b.Get(path), values));
-		}
-
 		[Fact]
 		public void AClassMovedUpShowsFirstInTheNavigation()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			string home = site.NewBrowser().Get("default.aspx");
 			Assert.True(home.IndexOf(">国际新闻</a>") < home.IndexOf(">分页测试</a>"));
 			Browser.Body(b.Click("admin_class.aspx", b.Get("admin_class.aspx"), "<td>分页测试</td>", "上移"));
@@ -43,8 +31,8 @@ namespace Article.Tests
 		public void AnEmptyClassIsDeletedAndOneWithNewsOrSubClassesIsNot()
 		{
 			site.Execute("insert into Aclass (classid, class, orderid, lastNode) values (20, '空栏目', 20, -1)");
-			Browser b = Super();
-			Post(b, "admin_config.aspx", new Dictionary<string, string> { { "Clear", "清除缓存" } });
+			Browser b = site.Admin();
+			b.Submit("admin_config.aspx", new Dictionary<string, string> { { "Clear", "清除缓存" } });
 			Assert.Contains("空栏目</option>", site.NewBrowser().Get("search.aspx"));
 			Assert.Contains("不能删除含有文章的分类", Browser.Body(b.Click("admin_class.aspx", b.Get("admin_class.aspx"), "<td>国际新闻</td>", "删除")));
 			site.Execute("insert into ANclass (nclass, classid) values ('子栏目', 4)");
@@ -57,11 +45,11 @@ namespace Article.Tests
 		[Fact]
 		public void ASubClassIsAddedAndRenamed()
 		{
-			Browser b = Super();
-			Post(b, "admin_nclassAdd.aspx", new Dictionary<string, string> { { "classID", "2" }, { "nclassName", "欧洲" }, { "Submit", "保存" } });
+			Browser b = site.Admin();
+			b.Submit("admin_nclassAdd.aspx", new Dictionary<string, string> { { "classID", "2" }, { "nclassName", "欧洲" }, { "Submit", "保存" } });
 			long id = (long)site.Scalar("select nclassid from ANclass where nclass='欧洲' and classid=2");
-			Post(b, "admin_nclassAdd.aspx?id=" + id, new Dictionary<string, string> { { "nclassName", "欧洲&新闻" }, { "logo", "<img src=e.gif>" }, { "Submit", "保存" } });
-			Post(b, "admin_nclassAdd.aspx?id=" + id, new Dictionary<string, string> { { "Submit", "保存" } });
+			b.Submit("admin_nclassAdd.aspx?id=" + id, new Dictionary<string, string> { { "nclassName", "欧洲&新闻" }, { "logo", "<img src=e.gif>" }, { "Submit", "保存" } });
+			b.Submit("admin_nclassAdd.aspx?id=" + id, new Dictionary<string, string> { { "Submit", "保存" } });
 			Assert.Equal("欧洲&amp;新闻", site.Scalar("select nclass from ANclass where nclassid=" + id));
 			Assert.Equal("<img src=e.gif>", site.Scalar("select logo from ANclass where nclassid=" + id));
 			Assert.Equal(1L, site.Scalar("select count(*) from ANclass where classid=2"));
@@ -73,7 +61,7 @@ namespace Article.Tests
 			site.Execute("insert into Aclass (classid, class, orderid, lastNode, articleNum) values (21, '移出栏目', 21, 0, 1)");
 			site.Execute("insert into Aclass (classid, class, orderid, lastNode) values (22, '移入栏目', 22, -1)");
 			site.Execute("insert into article (title, content, classid) values ('移动的新闻', 'x', 21)");
-			Browser b = Super();
+			Browser b = site.Admin();
 			string page = b.Get("admin_move.aspx");
 			page = Browser.Body(b.PostBack("admin_move.aspx", page, new Dictionary<string, string> { { "ClassID", "21" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
 			page = Browser.Body(b.PostBack("admin_move.aspx", page, new Dictionary<string, string> { { "ToClassID", "22" }, { "__EVENTTARGET", "ToClassID" }, { "__EVENTARGUMENT", "" } }));
@@ -87,17 +75,17 @@ namespace Article.Tests
 		{
 			long real = (long)site.Scalar("select count(*) from article where imgnews=0 and classid=4");
 			site.Execute("update Aclass set articleNum=99 where classid=4");
-			Assert.Contains("myLabel", Post(Super(), "admin_resetNum.aspx", new Dictionary<string, string> { { "Submit", "统计新闻" } }));
+			Assert.Contains("myLabel", site.Admin().Submit("admin_resetNum.aspx", new Dictionary<string, string> { { "Submit", "统计新闻" } }));
 			Assert.Equal(real, Convert.ToInt64(site.Scalar("select articleNum from Aclass where classid=4")));
 		}
 
 		[Fact]
 		public void ASettingSavedOnConfigShowsOnTheHomePage()
 		{
-			Browser b = Super();
+			Browser b = site.Admin();
 			try
 			{
-				Post(b, "admin_config.aspx", new Dictionary<string, string> { { "siteName", "新的站名" }, { "Submit", "保存设置" } });
+				b.Submit("admin_config.aspx", new Dictionary<string, string> { { "siteName", "新的站名" }, { "Submit", "保存设置" } });
 				Assert.Contains("<title>新的站名</title>", site.NewBrowser().Get("default.aspx"));
 				Assert.Contains("<pagesize>20</pagesize>", File.ReadAllText(Path.Combine(site.Root, "config.cs")));
 			}
@@ -107,8 +95,8 @@ namespace Article.Tests
 		[Fact]
 		public void AStyleIsEditedAndItsCssFileWritten()
 		{
-			Browser b = Super();
-			Post(b, "admin_style.aspx", new Dictionary<string, string> { { "name", "改过的风格" }, { "css", "style/edited.css" }, { "cssBody", "body{color:red}" }, { "Submit", "保存" } });
+			Browser b = site.Admin();
+			b.Submit("admin_style.aspx", new Dictionary<string, string> { { "name", "改过的风格" }, { "css", "style/edited.css" }, { "cssBody", "body{color:red}" }, { "Submit", "保存" } });
 			Assert.Equal("改过的风格", site.Scalar("select name from style where id=1"));
 			Assert.Equal("body{color:red}", File.ReadAllText(Path.Combine(site.Root, "style/edited.css")));
 			Assert.Contains("href=\"style/edited.css\"", site.NewBrowser().Get("default.aspx"));
@@ -119,12 +107,12 @@ namespace Article.Tests
 		public void ATemplateIsAddedListedItsFileEditedAndDeleted()
 		{
 			File.WriteAllText(Path.Combine(site.Root, "tpl_test.aspx"), "<%@ Page Language=\"C#\" Inherits=\"Article.List\" %>old");
-			Browser b = Super();
-			Post(b, "admin_templateadd.aspx", new Dictionary<string, string> { { "tName", "测试模板" }, { "tSort", "list" }, { "tFile", "tpl_test.aspx" }, { "Submit", "保存" } });
+			Browser b = site.Admin();
+			b.Submit("admin_templateadd.aspx", new Dictionary<string, string> { { "tName", "测试模板" }, { "tSort", "list" }, { "tFile", "tpl_test.aspx" }, { "Submit", "保存" } });
 			string list = b.Get("admin_template.aspx");
 			Assert.Contains("测试模板", list);
 			Assert.Contains("admin_fileedit.aspx?file=tpl_test.aspx", list);
-			Post(b, "admin_fileedit.aspx?file=tpl_test.aspx", new Dictionary<string, string> { { "Body", "new content" }, { "Submit", "保存" } });
+			b.Submit("admin_fileedit.aspx?file=tpl_test.aspx", new Dictionary<string, string> { { "Body", "new content" }, { "Submit", "保存" } });
 			Assert.Equal("new content", File.ReadAllText(Path.Combine(site.Root, "tpl_test.aspx")));
 			Browser.Body(b.Click("admin_template.aspx", list, "测试模板", "删除"));
 			Assert.Equal(0L, site.Scalar("select count(*) from aTemplate where tName='测试模板'"));
@@ -135,7 +123,7 @@ namespace Article.Tests
 		public void ABackupCopyOfTheDatabaseOpens()
 		{
 			string copy = Path.Combine(site.Root, "backup_test.db");
-			Assert.Contains("数据库备份成功", Post(Super(), "admin_backup.aspx", new Dictionary<string, string> { { "BackName", copy }, { "Submit", "备份数据库" } }));
+			Assert.Contains("数据库备份成功", site.Admin().Submit("admin_backup.aspx", new Dictionary<string, string> { { "BackName", copy }, { "Submit", "备份数据库" } }));
 			using (Mono.Data.Sqlite.SqliteConnection c = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + copy + ";Version=3;"))
 			{
 				c.Open();
@@ -143,7 +131,7 @@ namespace Article.Tests
 			}
 			Directory.CreateDirectory(Path.Combine(site.Root, "upload_backup"));
 			File.WriteAllText(Path.Combine(site.Root, "upload", "kept.txt"), "k");
-			Assert.Contains("上传文件备份成功", Post(Super(), "admin_backup.aspx", new Dictionary<string, string> { { "BackUploadPath", "upload_backup" }, { "Submit2", "备份上传文件" } }));
+			Assert.Contains("上传文件备份成功", site.Admin().Submit("admin_backup.aspx", new Dictionary<string, string> { { "BackUploadPath", "upload_backup" }, { "Submit2", "备份上传文件" } }));
 			Assert.True(File.Exists(Path.Combine(site.Root, "upload_backup", "kept.txt")));
 		}
 	}

@@ -68,6 +68,22 @@ namespace Article.Tests
 			}
 		}
 
+		/// <summary>A browser with the cookie admin_login.aspx writes for an administrator.</summary>
+		public Browser Admin(string name = "admin", string password = "admin")
+		{
+			Browser b = NewBrowser();
+			b.LogInAdmin(name, password);
+			return b;
+		}
+
+		/// <summary>Adds an administrator with its class, rights and classes, its password stored as the site stores it.</summary>
+		public Browser AddAdmin(string name, string password, int flag, string popedom, string classids = null)
+		{
+			Execute("insert into admin (username, password, flag, popedom, classids) values ('" + name + "', '" + Browser.Md5(password) + "', " + flag + ", "
+				+ (popedom == null ? "null" : "'" + popedom + "'") + ", " + (classids == null ? "null" : "'" + classids + "'") + ")");
+			return Admin(name, password);
+		}
+
 		/// <summary>A browser of its own: its own cookies.</summary>
 		public Browser NewBrowser()
 		{
@@ -223,8 +239,19 @@ namespace Article.Tests
 		/// <summary>The cookie admin_login.aspx writes for an administrator: user name and MD5 password.</summary>
 		public void LogInAdmin(string username, string password)
 		{
-			string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "");
-			Cookies.Add(new Uri(baseUrl), new Cookie("news_admin", "username=" + username + "&password=" + hash, "/"));
+			Cookies.Add(new Uri(baseUrl), new Cookie("news_admin", "username=" + username + "&password=" + Md5(password), "/"));
+		}
+
+		/// <summary>A password as the site stores it: MD5, upper-case hex.</summary>
+		public static string Md5(string text)
+		{
+			return BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "");
+		}
+
+		/// <summary>Opens a page and sends its form with the given values.</summary>
+		public string Submit(string path, IDictionary<string, string> values)
+		{
+			return Body(PostBack(path, Get(path), values));
 		}
 
 		/// <summary>Clicks a link button of a grid row: the __doPostBack target written after <paramref name="rowText"/>.</summary>
