@@ -18,13 +18,13 @@ namespace Article.Tests
 		}
 
 		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
-		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "")
+		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "")
 		{
 			string page = b.Get("admin_articleAdd.aspx");
 			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
 			return Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> {
 				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", title }, { "TopicID", topicId }, { "Key", "" }, { "Author", "编辑" },
-				{ "Source", "" }, { "TitleImg", "" }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" }, { "Submit", "提交" } }));
+				{ "Source", "" }, { "TitleImg", "" }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" + body }, { "Submit", "提交" } }));
 		}
 
 		private long Id(string table, string title)
@@ -157,10 +157,17 @@ namespace Article.Tests
 			Assert.True(File.Exists(Path.Combine(site.Root, path)), answer);
 			Assert.Contains("opener.document.myForm.Upload", answer);
 
-			string name = Path.GetFileName(path);
+			Assert.Contains("添加新闻成功", AddNews(b, "带附件的新闻", "0", path, " <a href=" + path + ">附件</a>"));
+			string kept = path.Replace("temp_", "");
+			Assert.True(File.Exists(Path.Combine(site.Root, kept)));
+			Assert.False(File.Exists(Path.Combine(site.Root, path)));
+			Assert.Equal(Id("article", "带附件的新闻"), Convert.ToInt64(site.Scalar("select articleid from upload where path='" + kept + "'")));
+			Assert.Contains("<a href=" + kept + ">", (string)site.Scalar("select content from article where title='带附件的新闻'"));
+
+			string name = Path.GetFileName(kept);
 			Assert.Contains(name, b.Get("admin_upfiles.aspx"));
 			b.Get("admin_upfiles.aspx?file=" + name);
-			Assert.False(File.Exists(Path.Combine(site.Root, path)));
+			Assert.False(File.Exists(Path.Combine(site.Root, kept)));
 		}
 	}
 }
