@@ -122,9 +122,8 @@ namespace Article.Tests
 			string edit = Browser.Body(b.Click("admin_group.aspx", list, "贵宾组", "修改"));
 			System.Text.RegularExpressions.Match box = System.Text.RegularExpressions.Regex.Match(edit, "name=\"([^\"]+Groupname)\"");
 			string prefix = box.Groups[1].Value.Replace("Groupname", "");
-			System.Text.RegularExpressions.Match update = System.Text.RegularExpressions.Regex.Match(edit, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">更新<");
-			Browser.Body(b.PostBack("admin_group.aspx", edit, new Dictionary<string, string> {
-				{ prefix + "Groupname", "金卡组" }, { prefix + "Remarks", "金卡" }, { "__EVENTTARGET", update.Groups[1].Value }, { "__EVENTARGUMENT", "" } }));
+			Browser.Body(b.Click("admin_group.aspx", edit, "贵宾组", "更新", new Dictionary<string, string> {
+				{ prefix + "Groupname", "金卡组" }, { prefix + "Remarks", "金卡" } }));
 			Assert.Equal(1L, site.Scalar("select count(*) from groups where name='金卡组' and remarks='金卡'"));
 
 			list = b.Get("admin_group.aspx");

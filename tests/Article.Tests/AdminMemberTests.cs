@@ -26,9 +26,8 @@ namespace Article.Tests
 			Assert.Contains("普通会员", list);
 			string edit = Browser.Body(b.Click("admin_member.aspx?where=name&keyword=groupee", list, "groupee", "修改"));
 			string box = Regex.Match(edit, "name=\"([^\"]+)GroupID\"").Groups[1].Value;
-			string update = Regex.Match(edit, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">更新<").Groups[1].Value;
-			string done = Browser.Body(b.PostBack("admin_member.aspx?where=name&keyword=groupee", edit, new Dictionary<string, string> {
-				{ box + "GroupID", "30" }, { "__EVENTTARGET", update }, { "__EVENTARGUMENT", "" } }));
+			string done = Browser.Body(b.Click("admin_member.aspx?where=name&keyword=groupee", edit, "groupee", "更新", new Dictionary<string, string> {
+				{ box + "GroupID", "30" } }));
 			Assert.Contains("修改成功", done);
 			Assert.Equal("30", site.Scalar("select groupid from member where name='groupee'"));
 			Assert.Equal(1L, Convert.ToInt64(site.Scalar("select memberNum from groups where id=30")));

@@ -113,8 +113,7 @@ namespace Article.Tests
 			string list = b.Get("admin_topic.aspx");
 			string edit = Browser.Body(b.Click("admin_topic.aspx", list, "后台专题", "修改"));
 			string box = Regex.Match(Regex.Match(edit, "<input[^>]*value=\"后台专题\"[^>]*>").Value, "name=\"([^\"]+)\"").Groups[1].Value;
-			string update = Regex.Match(edit, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">更新<").Groups[1].Value;
-			Browser.Body(b.PostBack("admin_topic.aspx", edit, new Dictionary<string, string> { { box, "改名专题" }, { "__EVENTTARGET", update }, { "__EVENTARGUMENT", "" } }));
+			Browser.Body(b.Click("admin_topic.aspx", edit, "后台专题", "更新", new Dictionary<string, string> { { box, "改名专题" } }));
 			Assert.Equal("改名专题", site.Scalar("select topic from Atopic where topicid=" + topic));
 
 			AddNews(b, "专题新闻一", topic.ToString());

@@ -254,8 +254,8 @@ namespace Article.Tests
 			return Body(PostBack(path, Get(path), values));
 		}
 
-		/// <summary>Clicks a link button of a grid row: the __doPostBack target written after <paramref name="rowText"/>.</summary>
-		public HttpResponseMessage Click(string path, string page, string rowText, string linkText)
+		/// <summary>Clicks a link button of a grid row: the __doPostBack target written after <paramref name="rowText"/>, with the form's other values.</summary>
+		public HttpResponseMessage Click(string path, string page, string rowText, string linkText, IDictionary<string, string> values = null)
 		{
 			int at = page.IndexOf(rowText);
 			if (at < 0) throw new Exception(rowText + " not on the page");
@@ -263,7 +263,10 @@ namespace Article.Tests
 				"__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">" + linkText + "<|__doPostBack\\('([^']+)',''\\)\">" + linkText + "<");
 			if (!m.Success) throw new Exception(linkText + " not found after " + rowText);
 			string target = m.Groups[1].Success && m.Groups[1].Value != "" ? m.Groups[1].Value : m.Groups[2].Value;
-			return PostBack(path, page, new Dictionary<string, string> { { "__EVENTTARGET", target }, { "__EVENTARGUMENT", "" } });
+			Dictionary<string, string> form = new Dictionary<string, string>(values ?? new Dictionary<string, string>());
+			form["__EVENTTARGET"] = target;
+			form["__EVENTARGUMENT"] = "";
+			return PostBack(path, page, form);
 		}
 
 		/// <summary>What a browser sends of the page's fields: inputs with their values, checked boxes, selected options, text areas.</summary>
