@@ -18,13 +18,13 @@ namespace Article.Tests
 		}
 
 		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
-		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "")
+		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "", string titleImg = "")
 		{
 			string page = b.Get("admin_articleAdd.aspx");
 			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
 			return Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> {
 				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", title }, { "TopicID", topicId }, { "Key", "" }, { "Author", "编辑" },
-				{ "Source", "" }, { "TitleImg", "" }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" + body }, { "Submit", "提交" } }));
+				{ "Source", "" }, { "TitleImg", titleImg }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" + body }, { "Submit", "提交" } }));
 		}
 
 		private long Id(string table, string title)
@@ -92,13 +92,16 @@ namespace Article.Tests
 		public void DeleteRemovesTheNewsAndItsComments()
 		{
 			Browser b = site.Admin();
-			AddNews(b, "将删除新闻");
+			object plain = site.Scalar("select articleNum from Aclass where classid=2");
+			AddNews(b, "将删除新闻", "0", "", "", "upload/x.jpg");
 			long id = Id("article", "将删除新闻");
 			site.Execute("insert into remark (articleid, username, body) values (" + id + ", 'x', '将删除的评论')");
 			string list = b.Get("admin_article.aspx?cid=2");
 			Browser.Body(b.Click("admin_article.aspx?cid=2", list, ">将删除新闻</a>", "删除"));
 			Assert.Equal(0L, site.Scalar("select count(*) from article where articleid=" + id));
 			Assert.Equal(0L, site.Scalar("select count(*) from remark where articleid=" + id));
+			Assert.Equal(plain, site.Scalar("select articleNum from Aclass where classid=2"));
+			Assert.Contains(">会员专享</a>", site.NewBrowser().Get("list.aspx?cid=2"));
 		}
 
 		[Fact]

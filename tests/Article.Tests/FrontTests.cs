@@ -39,11 +39,12 @@ namespace Article.Tests
 			string first = b.Get("list.aspx?cid=4");
 			Assert.Contains(">分页新闻21</a>", first);
 			Assert.Contains(">分页新闻02</a>", first);
-			Assert.DoesNotContain(">分页新闻01</a>", first);
+			Assert.DoesNotContain(">分页新闻01", first);
 			Assert.Contains("href=\"?page=2&amp;cid=4\">后页</a>", first);
 			string second = b.Get("list.aspx?page=2&cid=4");
-			Assert.Contains(">分页新闻01</a>", second);
+			Assert.Contains(">分页新闻01 &amp; &quot;图&quot;</a>", second);
 			Assert.DoesNotContain(">分页新闻02</a>", second);
+			Assert.Contains("分页新闻01 &amp; &quot;图&quot;", site.Admin().Get("admin_article.aspx?cid=4&page=2"));
 		}
 
 		[Fact]

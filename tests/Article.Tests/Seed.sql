@@ -8,7 +8,7 @@ insert into article (articleid, title, content, classid, headline, topicid, nkey
 insert into article (articleid, title, content, classid, nkey) values (2, '体育快讯', '体育正文 beta', 3, 'k1');
 insert into article (articleid, title, content, classid, imgNews, titleImg, summary) values (3, '国际图片', '图片正文', 2, 1, 'upload/x.jpg', '图片摘要');
 insert into article (articleid, title, content, classid, permitGroups) values (4, '会员专享', '会员正文 gamma', 2, '1');
-insert into article (articleid, title, content, classid) values (101, '分页新闻01', '分页正文', 4);
+insert into article (articleid, title, content, classid, imgNews, titleImg) values (101, '分页新闻01 &amp; &quot;图&quot;', '分页正文', 4, 1, 'upload/x.jpg');
 insert into article (articleid, title, content, classid) values (102, '分页新闻02', '分页正文', 4);
 insert into article (articleid, title, content, classid) values (103, '分页新闻03', '分页正文', 4);
 insert into article (articleid, title, content, classid) values (104, '分页新闻04', '分页正文', 4);
@@ -31,7 +31,7 @@ insert into article (articleid, title, content, classid) values (120, '分页新
 insert into article (articleid, title, content, classid) values (121, '分页新闻21', '分页正文', 4);
 update Aclass set articleNum=1 where classid in (1,3);
 update Aclass set articleNum=1, imgNewsNum=1 where classid=2;
-update Aclass set articleNum=21 where classid=4;
-update [const] set articleNum=24, imgNewsNum=1, remarkNum=1;
+update Aclass set articleNum=20, imgNewsNum=1 where classid=4;
+update [const] set articleNum=24, imgNewsNum=2, remarkNum=1;
 insert into remark (articleid, username, body, face) values (1, '读者甲', '第一条评论', 2);
 update article set remarkNum=1 where articleid=1;

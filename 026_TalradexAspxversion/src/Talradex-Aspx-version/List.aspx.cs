@@ -79,7 +79,7 @@ namespace Article
 				if (dv.Count==0)
 					return ;
 				else
-					iCount=(int)dv[0]["articlenum"];
+					iCount=(int)dv[0]["articlenum"]+(int)dv[0]["imgnewsnum"];
 
 			}
 			else if (topicID>0)
@@ -185,7 +185,7 @@ namespace Article
 							if (myConst.OpenNews)
 								Response.Write(" target='_blank' ");
 							if (highlight) Response.Write(" class='highlight' ");
-							Response.Write(">"+Server.HtmlEncode(title)+"</a>  <font class=gray>(");
+							Response.Write(">"+title+"</a>  <font class=gray>(");
 							if (dt<DateTime.Today.Date)
 								Response.Write(Time.FormatTime(dt, myConst.DateFormat));
 							else
@@ -234,7 +234,7 @@ namespace Article
 							if (myConst.OpenNews)
 								Response.Write(" target='_blank' ");
 							if (highlight) Response.Write(" class=highlight");
-							Response.Write(">"+Server.HtmlEncode(title)+"</a>");
+							Response.Write(">"+title+"</a>");
 							if (myConst.ShowNew) Response.Write(ImgNew(dt));
 							Response.Write("</td><td>");
 							if (dt<DateTime.Today.Date)
@@ -278,7 +278,7 @@ namespace Article
 							if (myConst.OpenNews) Response.Write(" target='_blank' >");
 							else
 								Response.Write(">");
-							Response.Write(Server.HtmlEncode(title)+"</a>");
+							Response.Write(title+"</a>");
 
 							if (myConst.ShowNew) Response.Write(ImgNew(dt));
 							Response.Write("</td></tr><tr><td style='padding:5px 10px'>");

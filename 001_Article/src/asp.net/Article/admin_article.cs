@@ -78,7 +78,7 @@ namespace Article.Admin
 					}
 					if(ImgNews==true)
 					{
-						myCommand.CommandText="update Aclass set articleNum=articleNum-1, imgnewsNum=imgnewsNum-1, lastupdate='"+DateTime.Now+"' where classid in ("+strClassID+")";
+						myCommand.CommandText="update Aclass set imgnewsNum=imgnewsNum-1, lastupdate='"+DateTime.Now+"' where classid in ("+strClassID+")";
 						myCommand.ExecuteNonQuery();
 						myCommand.CommandText="update const set articleNum=articleNum-1, imgnewsNum=imgnewsNum-1";
 						myCommand.ExecuteNonQuery();
@@ -192,7 +192,7 @@ namespace Article.Admin
 			}
 			else
 			if(classID>0)
-				myAdapter.SelectCommand.CommandText="select articleNum from Aclass where classid="+classID;
+				myAdapter.SelectCommand.CommandText="select articleNum+imgnewsNum from Aclass where classid="+classID;
 			else
 				myAdapter.SelectCommand.CommandText="select top 1 articleNum from const";
 			myAdapter.Fill(ds,"num");
