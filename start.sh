@@ -8,6 +8,7 @@ root="$PWD/web"
 port=${PORT:-8080}
 fastcgi=${FASTCGI_PORT:-9000}
 temp=$(mktemp -d)
+chmod 755 "$temp" # nginx workers (nobody under root) write request bodies there
 
 dotnet build Article.csproj -nologo -v q
 mkdir -p "$root/upload"

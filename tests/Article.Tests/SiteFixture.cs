@@ -23,6 +23,7 @@ namespace Article.Tests
 		public readonly SmtpSink Mail = new SmtpSink();
 		private readonly string temp;
 		private readonly List<Process> processes = new List<Process>();
+		private readonly Process nginx;
 
 		public SiteFixture() : this("dvnews.db", "default.aspx") { }
 
@@ -48,7 +49,7 @@ namespace Article.Tests
 				.Replace("@PORT@", port.ToString()).Replace("@FASTCGI@", fastcgi.ToString());
 			File.WriteAllText(Path.Combine(temp, "nginx.conf"), conf);
 			Start("fastcgi-mono-server4", "/applications=/:" + Root + " /socket=tcp:127.0.0.1:" + fastcgi);
-			Start("nginx", "-c " + temp + "/nginx.conf -p " + temp + " -g \"daemon off;\"");
+			nginx = Start("nginx", "-c " + temp + "/nginx.conf -p " + temp + " -g \"daemon off;\"");
 			BaseUrl = "http://127.0.0.1:" + port + "/";
 
 			// The first request compiles the site; wait for it.
@@ -132,7 +133,7 @@ namespace Article.Tests
 			return c;
 		}
 
-		private void Start(string file, string args)
+		private Process Start(string file, string args)
 		{
 			ProcessStartInfo info = new ProcessStartInfo(file, args);
 			info.UseShellExecute = false;
@@ -144,6 +145,7 @@ namespace Article.Tests
 			p.BeginOutputReadLine();
 			p.BeginErrorReadLine();
 			processes.Add(p);
+			return p;
 		}
 
 		private static void Run(string file, string args, string input)
@@ -180,6 +182,8 @@ namespace Article.Tests
 
 		public void Dispose()
 		{
+			// nginx's master leaves its workers running when it is killed: stop it as nginx stops.
+			try { Run("nginx", "-c " + temp + "/nginx.conf -p " + temp + " -s stop", ""); nginx.WaitForExit(5000); } catch (Exception) { }
 			foreach (Process p in processes)
 			{
 				try { p.Kill(); p.WaitForExit(5000); } catch (Exception) { }
