@@ -9,17 +9,18 @@ function selTopic() {
 	window.open("admin_selTopic.aspx?classid=" + c.options[c.selectedIndex].value + "&formid=myForm", "seltopic", "width=420,height=400,scrollbars=yes");
 }
 function upload() {
-	window.open("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=" + (document.getElementById("Htmlable").checked ? 1 : 0), "upload", "width=460,height=300");
+	window.open("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=" + (document.getElementById("Htmlable").checked ? "true" : "false"), "upload", "width=460,height=300");
 }
 </script>
 <form id="myForm" runat="server">
+<input type="hidden" name="TopicID" value="<%= Server.HtmlEncode(Request.Form["TopicID"] ?? "0") %>">
 <p align="center"><asp:Label id="myLabel" runat="server" /></p>
 <p align="center"><asp:Button id="NoPreview" runat="server" Text="返回修改" Visible="false" OnClick="NoPreview_OnClick" CausesValidation="false" /></p>
 <asp:Panel id="mainPanel" runat="server">
 <table width="95%" align="center" cellpadding="3">
 <tr><td width="90">栏目</td><td><asp:DropDownList id="ClassID" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ClassID_Chang" /> <asp:DropDownList id="NClassID" runat="server" /></td></tr>
 <tr><td>标题</td><td><input type="text" id="Title" runat="server" size="60"><asp:RequiredFieldValidator runat="server" ControlToValidate="Title" ErrorMessage="请输入标题" /></td></tr>
-<tr><td>专题</td><td><input type="hidden" name="TopicID" value="0"><span id="TopicName"></span> <a href="javascript:selTopic()">选择专题</a></td></tr>
+<tr><td>专题</td><td><span id="TopicName"></span> <a href="javascript:selTopic()">选择专题</a></td></tr>
 <tr><td>关键字</td><td><input type="text" id="Key" runat="server"></td></tr>
 <tr><td>作者</td><td><input type="text" id="Author" runat="server"></td></tr>
 <tr><td>来源</td><td><input type="text" id="Source" runat="server"></td></tr>

@@ -9,7 +9,7 @@
 <p align="center"><asp:Label id="myLabel" runat="server" /></p>
 <asp:PlaceHolder id="phStatement" runat="server">
 <table width="600" align="center" cellpadding="5"><tr class="title1"><td><b>注册协议</b></td></tr>
-<tr><td><!-- #include file="inc/member_reg_statement.inc" --></td></tr>
+<tr><td><%= System.IO.File.ReadAllText(Server.MapPath("inc/member_reg_statement.inc"), System.Text.Encoding.GetEncoding(myConst.Charset)) %></td></tr>
 <tr><td align="center"><asp:Button id="btAgree" runat="server" OnClick="btAgree_Onclick" CausesValidation="false" /> <asp:Button id="btDisagree" runat="server" CausesValidation="false" /></td></tr></table>
 </asp:PlaceHolder>
 <asp:PlaceHolder id="phReg" runat="server" Visible="false">

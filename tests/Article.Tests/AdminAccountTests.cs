@@ -106,6 +106,7 @@ namespace Article.Tests
 			long id = (long)site.Scalar("select id from admin where username='clerk3'");
 			Browser b = site.Admin();
 			Assert.Contains("value='remarks'", b.Get("admin_power.aspx?id=" + id));
+			Assert.Contains("该管理员不存在", b.Get("admin_power.aspx?id=99999"));
 			Assert.Contains("权限设置成功", Browser.Body(b.Post("admin_power.aspx", new Dictionary<string, string> { { "id", id.ToString() }, { "power", "remarks" }, { "classids", "2" } })));
 			Assert.Contains("admin_remark.aspx", site.Admin("clerk3", "p3").Get("admin_left.aspx"));
 		}

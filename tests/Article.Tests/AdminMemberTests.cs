@@ -47,7 +47,7 @@ namespace Article.Tests
 			string list = b.Get("admin_member_check.aspx");
 			string pass = Browser.Body(b.Click("admin_member_check.aspx", list, name, "通过"));
 			Assert.Contains("cblGroup", pass);
-			return Browser.Body(b.PostBack("admin_member_check.aspx", pass, new Dictionary<string, string> { { "cblGroup$0", "1" }, { "btPass", "通过" } }));
+			return Browser.Body(b.PostBack("admin_member_check.aspx", pass, new Dictionary<string, string> { { "cblGroup$0", "1" }, { "tbRemarks", "审核备注" }, { "btPass", "通过" } }));
 		}
 
 		[Fact]
@@ -61,6 +61,7 @@ namespace Article.Tests
 			Assert.Contains("pending1@example.com", b.Get("admin_member_ncView.aspx?id=" + id));
 			Assert.Contains("审核通过", PassPending(b, "pending1"));
 			Assert.Equal("1", site.Scalar("select groupid from member where name='pending1'"));
+			Assert.Equal("审核备注", site.Scalar("select remarks from member where name='pending1'"));
 			Assert.Contains("登录成功", MemberTests.Login(site.NewBrowser(), "pending1", "pp"));
 		}
 

@@ -76,16 +76,20 @@ namespace Article.Tests
 		public void EditChangesTheTitleShown()
 		{
 			Browser b = site.Admin();
-			AddNews(b, "编辑前标题");
+			Assert.Contains("你要修改的新闻不存在", b.Get("admin_articleEdit.aspx?id=99999"));
+			AddNews(b, "编辑前标题", "1");
 			long id = Id("article", "编辑前标题");
 			string page = b.Get("admin_articleEdit.aspx?id=" + id);
 			Assert.Contains("value=\"编辑前标题\"", page);
+			page = Browser.Body(b.PostBack("admin_articleEdit.aspx?id=" + id, page, new Dictionary<string, string> { { "Preview", "预览" } }));
+			page = Browser.Body(b.PostBack("admin_articleEdit.aspx?id=" + id, page, new Dictionary<string, string> { { "NoPreview", "返回修改" } }));
 			string done = Browser.Body(b.PostBack("admin_articleEdit.aspx?id=" + id, page, new Dictionary<string, string> {
-				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", "编辑后标题" }, { "topicid", "0" }, { "Key", "" }, { "Author", "" },
+				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", "编辑后标题" }, { "Key", "" }, { "Author", "" },
 				{ "Source", "" }, { "TitleImg", "" }, { "Upload", "" }, { "Summary", "" }, { "Body", "<p class=\"x\">正文</p>" }, { "Htmlable", "on" }, { "Submit", "提交" } }));
 			Assert.DoesNotContain("发生错误", done);
 			Assert.Contains("编辑后标题", site.NewBrowser().Get("show.aspx?id=" + id));
 			Assert.Equal("<p class=\"x\">正文</p>", site.Scalar("select content from article where articleid=" + id));
+			Assert.Equal(1L, Convert.ToInt64(site.Scalar("select topicid from article where articleid=" + id)));
 		}
 
 		[Fact]
@@ -119,7 +123,12 @@ namespace Article.Tests
 			Browser.Body(b.Click("admin_topic.aspx", edit, "后台专题", "更新", new Dictionary<string, string> { { box, "改名专题" } }));
 			Assert.Equal("改名专题", site.Scalar("select topic from Atopic where topicid=" + topic));
 
-			AddNews(b, "专题新闻一", topic.ToString());
+			page = b.Get("admin_articleAdd.aspx");
+			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
+			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "Title", "专题新闻一" }, { "TopicID", topic.ToString() }, { "Body", "专题正文" }, { "Preview", "预览" } }));
+			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "NoPreview", "返回修改" } }));
+			Assert.Contains("添加新闻成功", Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "Submit", "提交" } })));
+			Assert.Equal(topic, Convert.ToInt64(site.Scalar("select topicid from article where title='专题新闻一'")));
 			Assert.Contains("专题新闻一", site.NewBrowser().Get("list.aspx?topicid=" + topic));
 			Assert.Contains("不能删除有新闻的专题", Browser.Body(b.Click("admin_topic.aspx", b.Get("admin_topic.aspx"), "改名专题", "删除")));
 			site.Execute("update Atopic set newsNum=0 where topicid=" + topic);
@@ -137,6 +146,9 @@ namespace Article.Tests
 			string found = b.Get("admin_remark.aspx?id=3&where=body&keyword=" + Uri.EscapeDataString("后台删除"));
 			Assert.Contains("后台删除的评论", found);
 			Assert.DoesNotContain("后台删除的评论", b.Get("admin_remark.aspx?id=3&where=body&keyword=nothing"));
+			string menu = b.Get("admin_remark.aspx");
+			Assert.Contains("<option value=\"body\">", menu);
+			Assert.Contains("后台删除的评论", b.Get("admin_remark.aspx?id=0&where=body&keyword=" + Uri.EscapeDataString("后台删除")));
 			Browser.Body(b.Click("admin_remark.aspx?id=3", list, "后台删除的评论", "删除"));
 			Assert.Equal(0L, site.Scalar("select count(*) from remark where body='后台删除的评论'"));
 		}
@@ -145,7 +157,9 @@ namespace Article.Tests
 		public void AnUploadLandsInTheFolderIsListedAndDeleted()
 		{
 			Browser b = site.Admin();
-			string page = b.Get("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=1");
+			string html = Regex.Match(b.Get("admin_articleAdd.aspx"), "\\.checked \\? \"([^\"]*)\"").Groups[1].Value;
+			string url = "upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=" + html;
+			string page = b.Get(url);
 			MultipartFormDataContent form = new MultipartFormDataContent();
 			foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
 				form.Add(new StringContent(System.Net.WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
@@ -154,10 +168,11 @@ namespace Article.Tests
 			form.Add(new StringContent("上传"), "Submit");
 			ByteArrayContent file = new ByteArrayContent(System.Text.Encoding.ASCII.GetBytes("hello upload"));
 			form.Add(file, "myFile", "note.txt");
-			string answer = Browser.Body(b.PostMultipart("upload.aspx?formid=myForm&titleimgid=TitleImg&bodyid=Body&uploadid=Upload&ishtml=1", form));
+			string answer = Browser.Body(b.PostMultipart(url, form));
 			string path = Regex.Match(answer, @"upload/temp_\d+\.txt").Value;
 			Assert.True(File.Exists(Path.Combine(site.Root, path)), answer);
 			Assert.Contains("opener.document.myForm.Upload", answer);
+			Assert.Contains("<br><img src=" + path + ">", answer);
 
 			Assert.Contains("添加新闻成功", AddNews(b, "带附件的新闻", "0", path, " <a href=" + path + ">附件</a>"));
 			string kept = path.Replace("temp_", "");

@@ -85,8 +85,9 @@ namespace Article.Tests
 			Browser b = site.Admin();
 			try
 			{
-				b.Submit("admin_config.aspx", new Dictionary<string, string> { { "siteName", "新的站名" }, { "Submit", "保存设置" } });
+				b.Submit("admin_config.aspx", new Dictionary<string, string> { { "siteName", "新的站名" }, { "memberStatement", "新的注册协议" }, { "Submit", "保存设置" } });
 				Assert.Contains("<title>新的站名</title>", site.NewBrowser().Get("default.aspx"));
+				Assert.Contains("新的注册协议", site.NewBrowser().Get("memberreg.aspx"));
 				Assert.Contains("<pagesize>20</pagesize>", File.ReadAllText(Path.Combine(site.Root, "config.cs")));
 			}
 			finally { site.SetConfig("siteName", "动网新闻"); }

@@ -21,6 +21,7 @@ function WBTB_CopyData(hiddenid) {
 }
 
 function WBTB_format(what, opt) { WBTB_doc().execCommand(what, false, opt == null ? null : opt); }
+function WBTB_format1(what) { WBTB_format(what); }
 function WBTB_doSelectClick(what, sel) { WBTB_format(what, sel.options[sel.selectedIndex].value); sel.selectedIndex = 0; }
 function WBTB_foreColor() { var c = prompt("Color", "#000000"); if (c) WBTB_format("forecolor", c); }
 function WBTB_backColor() { var c = prompt("Color", "#FFFFFF"); if (c) WBTB_format("hilitecolor", c); }

@@ -92,10 +92,11 @@ namespace Article.Admin
             if(!IsColumnName(where))
                 where="";
             string pattern="%"+keyword+"%";
+            string byNews=articleid>0 ? "articleid="+articleid+" and " : "";
             myCommand.Parameters.Clear();
             if(keyword!="" && where!="")
             {
-                myCommand.CommandText="select count(*)  from remark where articleid="+articleid+" and "+Talradex.Encode.Encode.SqlEncode(where)+" like ?";
+                myCommand.CommandText="select count(*)  from remark where "+byNews+Talradex.Encode.Encode.SqlEncode(where)+" like ?";
                 myCommand.Parameters.AddWithValue("@keyword",pattern);
                 myLabel.Text="搜索 <b>"+keyword+"</b> 的结果";
                 myLabel.Visible=true;
@@ -124,12 +125,12 @@ namespace Article.Admin
                 p=new Talradex.Pager.Pager(page_number,(int)myDataSet.Tables[0].Rows[0][0],myConst.PageSize,"&id="+articleid+"&keyword="+keyword+"&where="+where);
                 if (page_number==1)
                 {
-					myCommand.CommandText="select top "+myConst.PageSize+" remarkID,body,username,ip from remark where articleid="+articleid+" and "+Talradex.Encode.Encode.SqlEncode(where)+" like ? order by remarkid desc";
+					myCommand.CommandText="select top "+myConst.PageSize+" remarkID,body,username,ip from remark where "+byNews+Talradex.Encode.Encode.SqlEncode(where)+" like ? order by remarkid desc";
 					myCommand.Parameters.AddWithValue("@keyword",pattern);
                 }
 				else
                 {
-                    myCommand.CommandText="select top "+myConst.PageSize+" remarkID,body,username,ip from remark where articleid="+articleid+" and "+Talradex.Encode.Encode.SqlEncode(where)+" like ?  and remarkid<all(select top "+myConst.PageSize*(page_number-1)+" remarkID from remark  where articleid="+articleid+" and "+Talradex.Encode.Encode.SqlEncode(where)+" like ?  order by remarkid desc) order by remarkid desc";
+                    myCommand.CommandText="select top "+myConst.PageSize+" remarkID,body,username,ip from remark where "+byNews+Talradex.Encode.Encode.SqlEncode(where)+" like ?  and remarkid<all(select top "+myConst.PageSize*(page_number-1)+" remarkID from remark  where "+byNews+Talradex.Encode.Encode.SqlEncode(where)+" like ?  order by remarkid desc) order by remarkid desc";
                     myCommand.Parameters.AddWithValue("@keyword1",pattern);
                     myCommand.Parameters.AddWithValue("@keyword2",pattern);
                 }

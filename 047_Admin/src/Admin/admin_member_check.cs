@@ -291,8 +291,8 @@ namespace Article.Admin
 					mySQL += "'" + SqlEncode(myRow["school"].ToString()) + "',";
 				else
 					mySQL += "null,";
-				if (myRow["remarks"].ToString() != "")
-					mySQL += "'" + SqlEncode(myRow["remarks"].ToString()) + "')";
+				if (tbRemarks.Text != "")
+					mySQL += "'" + SqlEncode(Server.HtmlEncode(tbRemarks.Text)) + "')";
 				else
 					mySQL += "null)";
 

@@ -41,6 +41,7 @@ namespace Article.Admin
 			else
 			{
 				myLabel.Text = lang["wrong_parameter"].ToString();
+				myLabel.Visible = true;
 				return;
 			}
 			
@@ -67,6 +68,7 @@ namespace Article.Admin
 			else
 			{
 				myLabel.Text = lang["member_not_exist"].ToString();
+				myLabel.Visible = true;
 				return;
 			}
 			
