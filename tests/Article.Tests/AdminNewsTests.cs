@@ -20,11 +20,16 @@ namespace Article.Tests
 		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
 		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "", string titleImg = "")
 		{
-			string page = b.Get("admin_articleAdd.aspx");
-			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
-			return Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> {
+			return Browser.Body(b.PostBack("admin_articleAdd.aspx", AddForm(b), new Dictionary<string, string> {
 				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", title }, { "TopicID", topicId }, { "Key", "" }, { "Author", "编辑" },
 				{ "Source", "" }, { "TitleImg", titleImg }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" + body }, { "Submit", "提交" } }));
+		}
+
+		/// <summary>admin_articleAdd.aspx with class 2 picked, as its drop-down posts back.</summary>
+		private static string AddForm(Browser b)
+		{
+			string page = b.Get("admin_articleAdd.aspx");
+			return Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
 		}
 
 		private long Id(string table, string title)
@@ -123,9 +128,7 @@ namespace Article.Tests
 			Browser.Body(b.Click("admin_topic.aspx", edit, "后台专题", "更新", new Dictionary<string, string> { { box, "改名专题" } }));
 			Assert.Equal("改名专题", site.Scalar("select topic from Atopic where topicid=" + topic));
 
-			page = b.Get("admin_articleAdd.aspx");
-			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "__EVENTTARGET", "ClassID" }, { "__EVENTARGUMENT", "" } }));
-			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "Title", "专题新闻一" }, { "TopicID", topic.ToString() }, { "Body", "专题正文" }, { "Preview", "预览" } }));
+			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", AddForm(b), new Dictionary<string, string> { { "Title", "专题新闻一" }, { "TopicID", topic.ToString() }, { "Body", "专题正文" }, { "Preview", "预览" } }));
 			page = Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "NoPreview", "返回修改" } }));
 			Assert.Contains("添加新闻成功", Browser.Body(b.PostBack("admin_articleAdd.aspx", page, new Dictionary<string, string> { { "Submit", "提交" } })));
 			Assert.Equal(topic, Convert.ToInt64(site.Scalar("select topicid from article where title='专题新闻一'")));
