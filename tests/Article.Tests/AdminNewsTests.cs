@@ -174,7 +174,7 @@ namespace Article.Tests
 			string answer = Browser.Body(b.PostMultipart(url, form));
 			string path = Regex.Match(answer, @"upload/temp_\d+\.txt").Value;
 			Assert.True(File.Exists(Path.Combine(site.Root, path)), answer);
-			Assert.Contains("opener.document.myForm.Upload", answer);
+			Assert.Contains("opener.document[\"myForm\"][\"Upload\"]", answer);
 			Assert.Contains("<br><img src=" + path + ">", answer);
 
 			Assert.Contains("添加新闻成功", AddNews(b, "带附件的新闻", "0", path, " <a href=" + path + ">附件</a>"));

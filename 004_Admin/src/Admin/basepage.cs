@@ -124,6 +124,13 @@ namespace Article.Admin
 			myConnection.Close();	
 		}
 
+		//页面因无权限而隐藏(Page.Visible=false)或按钮已禁用时，不执行其回发事件
+		protected override void RaisePostBackEvent(IPostBackEventHandler sourceControl, string eventArgument)
+		{
+			if (Visible && (!(sourceControl is WebControl) || ((WebControl)sourceControl).Enabled))
+				base.RaisePostBackEvent(sourceControl, eventArgument);
+		}
+
 		protected Users NewUser()
 		{
 			string username="";

@@ -56,17 +56,15 @@ namespace  Article.Admin{
 		{
 			myConst = new MyConst(MapPath(""));
 			lang = GetLanguage("admin_config.aspx");
-			if (!Page.IsPostBack) 
+			Users _user=NewUser();
+			if (_user.Class!=1) 
+				Page.Visible=false;
+			else if (!Page.IsPostBack) 
 			{
-				Users _user=NewUser();
-				if (_user.Class!=1) 
-					Page.Visible=false;
-				else{
 					BindStyleID();
 					BindListStyle();
 					BindTemplate();
 					getConst();
-				}
 			}
 		}
 

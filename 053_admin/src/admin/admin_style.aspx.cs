@@ -41,18 +41,15 @@ namespace Article.Admin
 		    myConst= new MyConst(
 			    MapPath(""));
 			myLabel.Text="";
-			if(!Page.IsPostBack)
-			{ 
 			    Users user=NewUser();
 			    if(user.Class!=1)
 			        Page.Visible=false;
-			    else
+			    else if(!Page.IsPostBack)
 			    {
 			       GetStyle();	
 			       GetCss(style.Css);
 			       BindallStyle();
 			    }
-			}
 		}
 	
 	  private void GetStyle()

@@ -125,9 +125,9 @@ namespace Article
 					if (UpArray[i] == "")
 						continue;
 						//对已有内容的结果进行处理
-					if (!System.IO.File.Exists(Server.MapPath(UpArray[i])))
+					if (!System.IO.File.Exists(Server.MapPath(UpArray[i])) || !System.IO.Path.GetFileName(UpArray[i]).StartsWith("temp_") || System.IO.Path.GetDirectoryName(Server.MapPath(UpArray[i]))!=Server.MapPath(myConst.UploadPath))
 					{
-						//如果这个文件不存在，就在数组中置空
+						//如果这个文件不存在或不是上传目录中的临时文件，就在数组中置空
 						UpArray[i]="";
 					}
 					else

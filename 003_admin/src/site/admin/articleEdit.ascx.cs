@@ -195,12 +195,12 @@ namespace Article.Admin
 			//移动文件
 			for(int i=0;i<files.Length;i++)
 			{
-				//判断文件是否有
+				//判断文件是否有(只处理上传目录中的临时文件)
 				if(files[i]=="")
 				{
 					continue;
 				}
-				if(!File.Exists(Server.MapPath(files[i])))
+				if(!File.Exists(Server.MapPath(files[i])) || !Path.GetFileName(files[i]).StartsWith("temp_") || Path.GetDirectoryName(Server.MapPath(files[i]))!=Server.MapPath(myConst.UploadPath))
 				{
 					files[i]="";
 				}
@@ -254,7 +254,7 @@ namespace Article.Admin
 			try
 			{
 				//取出原纪录值
-				myCommand.CommandText="select classid,nclassiD,imgnews,topicid from "+((id>0)?"article":"article_nc")+" where articleid="+(id>0?id:ncid);
+				myCommand.CommandText="select classid,nclassiD,imgnews,topicid,userid from "+((id>0)?"article":"article_nc")+" where articleid="+(id>0?id:ncid);
 				myReader=myCommand.ExecuteReader();
 				if(!myReader.Read())
 				{
@@ -267,6 +267,14 @@ namespace Article.Admin
 				oldnclassid=myReader.GetInt32(1);
 				oldimgnews=myReader.GetBoolean (2);
 				topicid=myReader.GetInt32(3);
+				//无修改权限时不保存
+				if(user.ID!=myReader.GetInt32(4))
+					if(!user.HavePopedom(user.Popedom,"chgnews") || (!user.HavePopedom(user.Classids,oldclassid.ToString()) && !user.HavePopedom(user.Nclassids,oldnclassid.ToString())))
+					{
+						myReader.Close();
+						myLabel.Text="您没有修改这条新闻的权限!";
+						return;
+					}
 				myReader.Close();
 				//删除没用到的文件
 				myCommand.CommandText="select path, id from upload where "+((id>0)?"articleid="+id:"articleid_nc="+ncid);

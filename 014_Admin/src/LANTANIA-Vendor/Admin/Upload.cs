@@ -17,8 +17,7 @@ namespace Article.Admin
 		{
 			myLabel.Text ="可上传文件类型:"+myConst.UploadType;
 			theMember=NewMember();
-			if(!Page.IsPostBack)
-				if (!user.IsAdmin && !theMember.Loged) 
+			if (!user.IsAdmin && !theMember.Loged) 
 					Page.Visible=false;	
 		}
 
@@ -142,9 +141,10 @@ namespace Article.Admin
 				else if (FileType=="swf")
 					pic=file;
 
-			bodyid="opener.document."+formid+"."+bodyid;
-			titleimgid="opener.document."+formid+"."+titleimgid;
-			uploadid="opener.document."+formid+"."+uploadid;
+			formid="opener.document[\""+System.Web.HttpUtility.JavaScriptStringEncode(formid)+"\"]";
+			bodyid=formid+"[\""+System.Web.HttpUtility.JavaScriptStringEncode(bodyid)+"\"]";
+			titleimgid=formid+"[\""+System.Web.HttpUtility.JavaScriptStringEncode(titleimgid)+"\"]";
+			uploadid=formid+"[\""+System.Web.HttpUtility.JavaScriptStringEncode(uploadid)+"\"]";
 
 			sb.Append("\n<script>");
 			if (AddToTitleimg && pic!="")

@@ -30,8 +30,6 @@ public class FileEdit : BasePage
 		
 		file = Request.QueryString["file"];
 		
-		if(!Page.IsPostBack)
-		{
 		   Users myUser = NewUser();
 		   if(myUser.Class != 1)
 		   {
@@ -47,13 +45,12 @@ public class FileEdit : BasePage
 		   	myLabel.Text = lang["wrong_parameter"].ToString();
 		   	Submit.Enabled = false;
 		   }
-		   else
+		   else if(!Page.IsPostBack)
 		   {
 		   	literalTitle.Text = lang["edit_file"] + file;
 	             string result = ReadFile(file);
 	             Body.Text = result;
 	        }
-		}
 	}
 	public void Submit_OnClick(object sender, System.EventArgs e)
 	{

@@ -100,11 +100,11 @@ namespace Article.Admin
 				else
 					Content = Body.Value;
 
-				//分析内容变量并删除无用文件
+				//分析内容变量并删除无用文件(只处理上传目录中的临时文件)
 				for (int i=0;i<Temp.Length;i++)
 				{
 					if (Temp[i] == "") continue;
-					if (!File.Exists(Server.MapPath(Temp[i])))
+					if (!File.Exists(Server.MapPath(Temp[i])) || !Path.GetFileName(Temp[i]).StartsWith("temp_") || Path.GetDirectoryName(Server.MapPath(Temp[i])) != Server.MapPath(myConst.UploadPath))
 						Temp[i] = "";
 					else
 					{

@@ -79,13 +79,19 @@ namespace Article
 			if (!Page.IsValid) return;
 			string Name=SqlEncode(tbName.Text);
 			string Newpass=FormsAuthentication.HashPasswordForStoringInConfigFile(tbNewPass.Text,"MD5");
+			string Answer=FormsAuthentication.HashPasswordForStoringInConfigFile(tbAnswer.Text,"MD5");
 
-			myCommand.CommandText="update member set [password]=? where name=? ";
+			myCommand.CommandText="update member set [password]=? where name=? and answer=? ";
 			myCommand.Parameters.Clear();
 			myCommand.Parameters.AddWithValue("?",Newpass);
 			myCommand.Parameters.AddWithValue("?",Name);
+			myCommand.Parameters.AddWithValue("?",Answer);
 			ConnOpen();
-			myCommand.ExecuteNonQuery();
+			if (myCommand.ExecuteNonQuery()<1)
+			{
+				myLabel.Text="找回密码问题不符！";
+				return;
+			}
 
 			myLabel.Text="密码修改成功，请回<a href='default.aspx'>首页</a>登陆。";
 			phStep3.Visible=false;

@@ -13,11 +13,10 @@ namespace Article.Admin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			msgLabel.Text="";
-			if(!IsPostBack)
-				if (user.Class != 1)
-					Page.Visible = false;
-				else
-					getFiles();
+			if (user.Class != 1)
+				Page.Visible = false;
+			else if(!IsPostBack)
+				getFiles();
 		}
 		private void getFiles()
 		{
