@@ -29,7 +29,7 @@ namespace Article
 			{
 				LoginPass.Visible=true;
 				Referer.NavigateUrl=myReferer;
-				Response.Write ("<script>window.setTimeout(\"self.location='"+myReferer+"'\",3000)</script>");
+				Response.Write ("<script>window.setTimeout(\"self.location='"+HttpUtility.JavaScriptStringEncode(HttpUtility.JavaScriptStringEncode(myReferer))+"'\",3000)</script>");
 			}
 			else
 			{
@@ -69,6 +69,7 @@ namespace Article
 						newsMember["membername"]=name;
 						newsMember["memberpass"]=password;
 						newsMember.Path=Request.ApplicationPath;
+						newsMember.HttpOnly=true;
 						switch(Request.Form["keepLogin"]){
 							case "day":
 							{

@@ -72,12 +72,12 @@ public void BindEdit() {
   rfvPassword.Enabled=false;
   rfvAnswer.Enabled=false;
   
-  name.Text=myReader["name"].ToString();
-  email.Text=myReader["email"].ToString();
-  question.Text=myReader["question"].ToString();
-  qq.Text=myReader["qq"].ToString();
-  icq.Text=myReader["icq"].ToString();
-  msn.Text=myReader["msn"].ToString();
+  name.Text=Server.HtmlDecode(myReader["name"].ToString());
+  email.Text=Server.HtmlDecode(myReader["email"].ToString());
+  question.Text=Server.HtmlDecode(myReader["question"].ToString());
+  qq.Text=Server.HtmlDecode(myReader["qq"].ToString());
+  icq.Text=Server.HtmlDecode(myReader["icq"].ToString());
+  msn.Text=Server.HtmlDecode(myReader["msn"].ToString());
   if((bool)myReader["male"]) male.SelectedIndex=0;
   else male.SelectedIndex=1;
   DateTime birthday;
@@ -95,13 +95,13 @@ public void BindEdit() {
       if(bloodtype.Items[i].Value==s)
       {bloodtype.SelectedIndex=i;break;}
   }
-  realname.Text=myReader["realname"].ToString();
-  country.Text=myReader["country"].ToString();
-  province.Text=myReader["province"].ToString();
-  city.Text=myReader["city"].ToString();
-  phone.Text=myReader["phone"].ToString();
-  address.Text=myReader["address"].ToString();
-  postcode.Text=myReader["postcode"].ToString();
+  realname.Text=Server.HtmlDecode(myReader["realname"].ToString());
+  country.Text=Server.HtmlDecode(myReader["country"].ToString());
+  province.Text=Server.HtmlDecode(myReader["province"].ToString());
+  city.Text=Server.HtmlDecode(myReader["city"].ToString());
+  phone.Text=Server.HtmlDecode(myReader["phone"].ToString());
+  address.Text=Server.HtmlDecode(myReader["address"].ToString());
+  postcode.Text=Server.HtmlDecode(myReader["postcode"].ToString());
   if(!Convert.IsDBNull(myReader["job"])) {
     s=myReader["job"].ToString();
     for(i=0;i<job.Items.Count;i++)
@@ -114,14 +114,14 @@ public void BindEdit() {
       if(edu.Items[i].Value==s)
       {edu.SelectedIndex=i;break;}
   }
-  school.Text=myReader["school"].ToString();
+  school.Text=Server.HtmlDecode(myReader["school"].ToString());
   if(!Convert.IsDBNull(myReader["groupid"])) {
     s=myReader["groupid"].ToString();
     for(i=0;i<groupid.Items.Count;i++)
       if (Regex.IsMatch(s,"^(.+\\W)*"+groupid.Items[i].Value+"(\\W.+)*$"))
         groupid.Items[i].Selected=true;
   }
-  remarks.Text=myReader["remarks"].ToString();
+  remarks.Text=Server.HtmlDecode(myReader["remarks"].ToString());
   /* end */
   myReader.Close();
 }

@@ -46,9 +46,9 @@ namespace Article.Admin
 			myAdapter.Fill(ds,"template");
 			if (ds.Tables[0].Rows.Count>0) {
 				DataRow dr = ds.Tables[0].Rows[0];
-				tName.Text = dr["tname"].ToString();
+				tName.Text = Server.HtmlDecode(dr["tname"].ToString());
 				tFile.Text = dr["tFile"].ToString();
-				tPic.Text = dr["tPic"].ToString();
+				tPic.Text = Server.HtmlDecode(dr["tPic"].ToString());
 
 				for (int i=tSort.Items.Count-1;i>-1;i--) {
 					if (tSort.Items[i].Value==dr["tSort"].ToString()) {
@@ -69,7 +69,7 @@ namespace Article.Admin
 			if (Page.IsPostBack && Page.IsValid) {
 				string tName = Server.HtmlEncode(this.tName.Text);
 				string tSort = Server.HtmlEncode(this.tSort.SelectedItem.Value);
-				string tFile = Server.HtmlEncode(this.tFile.Text);
+				string tFile = this.tFile.Text;
 				string tPic = Server.HtmlEncode(this.tPic.Text);
 				DataSet ds = new DataSet();
 				if (!File.Exists(Server.MapPath(tFile))) myLabel.Text = lang["template_file_not_exist"].ToString();

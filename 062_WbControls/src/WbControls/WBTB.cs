@@ -28,7 +28,7 @@ namespace WbControls
 		public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection values)
 		{
 			string text = ViewStateText;
-			string text2 = values[this.ID];
+			string text2 = values[this.UniqueID];
 			if (!text.Equals(text2))
 			{
 				Text = text2;
@@ -138,8 +138,8 @@ namespace WbControls
 						break;
 					case XmlNodeType.XmlDeclaration:
 					{
-						xmlreader.MoveToAttribute("encoding");
-						Charset = xmlreader.Value.ToUpper();
+						if (xmlreader.MoveToAttribute("encoding"))
+							Charset = xmlreader.Value.ToUpper();
 						xmlreader.MoveToElement();
 						break;
 					}
@@ -151,12 +151,12 @@ namespace WbControls
 		{
 			if (IsMshtmlEditorCapable)
 			{
-				Controls.Add(new LiteralControl(HtmlContent(this.ID)));
-				AddClientScript(this.ID);
+				Controls.Add(new LiteralControl(HtmlContent(this.UniqueID)));
+				AddClientScript(this.UniqueID);
 			}
 			else
 			{
-				Controls.Add(new LiteralControl(WriteDownlevelHtml(this.ID)));
+				Controls.Add(new LiteralControl(WriteDownlevelHtml(this.UniqueID)));
 			}
 		}
 		
@@ -204,7 +204,7 @@ namespace WbControls
 			c.Append("\" id=\"");
 			c.Append(hiddenid);
 			c.Append("\" value=\"");
-			c.Append(ViewStateText.Replace("\"","&quot;"));
+			c.Append(HttpUtility.HtmlAttributeEncode(ViewStateText));
 			c.Append("\">");
 			// 隐藏的Text输入 END
 			c.Append("<table ID='WBTB_Container' class=\"WBTB_Body\" width=550 height=300 cellpadding=3 cellspacing=0 border=0>\n");
@@ -496,6 +496,7 @@ namespace WbControls
 			sb.Append("\" id=\"");
 			sb.Append(hiddenid);
 			sb.Append("\" value=\"");
+			sb.Append(HttpUtility.HtmlAttributeEncode(ViewStateText));
 			sb.Append("\">");
 			sb.Append("<table style='border:1px dotted #CCCCCC; font-size:9pt; font-family:arial;' bgcolor='#e9e9e9' width=300 height=130 border=0>");
 			sb.Append("<tr height=30 bgcolor='#CCCCCC'><td align='center' ><span style='color:white;font-size:13pt;'><b>WBTextBox Control</b></span></td></tr>");

@@ -67,12 +67,14 @@ namespace Article.Admin
           {
             Label1.Text = lang["login_fail"].ToString();
             VerifyCode.Text = ""; 
+            Session["verifycode"] = RndString(5);
           }
           else if(Username.Text != ds.Tables["admin"].Rows[0][0].ToString()
           || password != ds.Tables["admin"].Rows[0][1].ToString())
           {
             Label1.Text = lang["login_fail"].ToString();
             VerifyCode.Text = ""; 
+            Session["verifycode"] = RndString(5);
           }
           else
           {
@@ -81,6 +83,7 @@ namespace Article.Admin
             idCookie.Expires = dt.AddHours(1);
 
             idCookie.Path = Request.ApplicationPath;
+            idCookie.HttpOnly = true;
             idCookie["username"] = Username.Text;
             idCookie["password"] = password;
             Response.Cookies.Add(idCookie);

@@ -77,6 +77,7 @@ namespace Article.Admin {
 					HttpCookie username_c=new HttpCookie("news_admin");
 					username_c.Expires=DateTime.Now.AddHours(1);
 					username_c.Path=Request.ApplicationPath;
+					username_c.HttpOnly=true;
 					username_c["username"]=Username_C;
 					username_c["password"]=newpsw;
 					Response.Cookies.Add(username_c);

@@ -65,15 +65,15 @@ namespace Article {
 		}
 		private void InitEdit() {
 			name.Text = theMember.Name;
-			email.Text = theMember.Email;
+			email.Text = Server.HtmlDecode(theMember.Email);
 			myCommand.CommandText = "select * from member where id=" + theMember.ID;
 			ConnOpen();
 			myReader = myCommand.ExecuteReader();
 			if (myReader.Read()) {
-				question.Text = myReader["question"].ToString();
-				qq.Text = myReader["qq"].ToString();
-				icq.Text = myReader["icq"].ToString();
-				msn.Text = myReader["msn"].ToString();
+				question.Text = Server.HtmlDecode(myReader["question"].ToString());
+				qq.Text = Server.HtmlDecode(myReader["qq"].ToString());
+				icq.Text = Server.HtmlDecode(myReader["icq"].ToString());
+				msn.Text = Server.HtmlDecode(myReader["msn"].ToString());
 				if (!(bool) myReader["male"]) male.SelectedIndex = 1;
 				if (!Convert.IsDBNull(myReader["birthday"])) {
 					birthYear.Text = ((DateTime) myReader["birthday"]).Year.ToString();
@@ -85,13 +85,13 @@ namespace Article {
 						bloodtype.SelectedIndex = i;
 						break;
 					}
-				realname.Text = myReader["realname"].ToString();
-				country.Text = myReader["country"].ToString();
-				province.Text = myReader["province"].ToString();
-				city.Text = myReader["city"].ToString();
-				phone.Text = myReader["phone"].ToString();
-				address.Text = myReader["address"].ToString();
-				postcode.Text = myReader["postcode"].ToString();
+				realname.Text = Server.HtmlDecode(myReader["realname"].ToString());
+				country.Text = Server.HtmlDecode(myReader["country"].ToString());
+				province.Text = Server.HtmlDecode(myReader["province"].ToString());
+				city.Text = Server.HtmlDecode(myReader["city"].ToString());
+				phone.Text = Server.HtmlDecode(myReader["phone"].ToString());
+				address.Text = Server.HtmlDecode(myReader["address"].ToString());
+				postcode.Text = Server.HtmlDecode(myReader["postcode"].ToString());
 				for (int i = 0; i < job.Items.Count; i++)
 					if (job.Items[i].Value == myReader["job"].ToString()) {
 						job.SelectedIndex = i;
@@ -102,7 +102,7 @@ namespace Article {
 						edu.SelectedIndex = i;
 						break;
 					}
-				school.Text = myReader["school"].ToString();
+				school.Text = Server.HtmlDecode(myReader["school"].ToString());
 			}
 			myReader.Close();
 		}
@@ -181,6 +181,7 @@ namespace Article {
 				}
 				cookie["memberpass"] = passHash;
 				cookie.Path = Request.ApplicationPath;
+				cookie.HttpOnly = true;
 				Response.Cookies.Add(cookie);
 			}
 

@@ -16,8 +16,8 @@ namespace Article.Admin
 		public HtmlForm myForm;
 		public DataGrid MyDataGrid;
 
-		public static int classid;
-		public static string formid;
+		public int classid;
+		public string formid;
 
 		public void Page_Load(Object sender,EventArgs E)
 		{
@@ -27,14 +27,13 @@ namespace Article.Admin
 
 			Users user=NewUser();
 			
-			if(!Page.IsPostBack){
-				if(Request.QueryString["classid"]!=null){
-					classid=Int32.Parse(Request.QueryString["classid"]);
-					formid=Request.QueryString["formid"];	
-				}
-				else return;
-				BindGrid();
+			if(Request.QueryString["classid"]!=null){
+				classid=Int32.Parse(Request.QueryString["classid"]);
+				formid=Request.QueryString["formid"];	
 			}
+			else return;
+			if(!Page.IsPostBack)
+				BindGrid();
 		}
 
 		public void MyDataGrid_Page(Object sender,DataGridPageChangedEventArgs e){

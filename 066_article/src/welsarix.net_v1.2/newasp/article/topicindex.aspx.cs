@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Web;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -47,7 +48,7 @@ namespace Article {
 					mySBI.Append("<tr class=tdbg>");
 				}
 				mySBT.Append("<td width=50% >&nbsp;<b>");
-				mySBT.Append(DR["class"]);
+				mySBT.Append(HttpUtility.HtmlEncode(DR["class"].ToString()));
 				mySBT.Append("</b></td>");
 				mySBI.Append("<td valign=top>");
 				myCommand.CommandText="select top 10 topicid,topic,topictime from Atopic where classid=@classid order by topicid desc";
@@ -59,7 +60,7 @@ namespace Article {
 					mySBI.Append("<a href=list.aspx?topicid=");
 					mySBI.Append(myReader.GetInt32(0));
 					mySBI.Append(" target=_blank>");
-					mySBI.Append(myReader.GetString(1));
+					mySBI.Append(HttpUtility.HtmlEncode(myReader.GetString(1)));
 					mySBI.Append("</a>&nbsp;");
 					if (myReader.GetDateTime(2)<DateTime.Today.Date)
 						{mySBI.Append(" <font class=gray>(");}
