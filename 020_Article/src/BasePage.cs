@@ -58,9 +58,7 @@ namespace Article
 
 			//当前类别
 			string cid=Request.QueryString["cid"]!=null?Request.QueryString["cid"]:Request.QueryString["classid"];
-			if(cid!=null)
-				classID=int.Parse(cid);
-			else
+			if(cid==null || !int.TryParse(cid,out classID))
 				classID=0;
 
 			//准备数据库
@@ -542,7 +540,7 @@ namespace Article
 			Hashtable ht;
 			Hashtable htCache;
 
-			string key=classid.ToString() + "_" + topnum + "_" + imgtop + "_";
+			string key=classid.ToString() + "_" + topicid + "_" + topnum + "_" + imgtop + "_";
 
 			//第一件事是读出这个Cache中的数据
 			ht=(Hashtable)Cache[listCacheName];

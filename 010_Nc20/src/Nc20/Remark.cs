@@ -56,11 +56,11 @@ namespace Article.Admin
                 myReader.Close();
                 myCommand.CommandText="update article set remarkNum=remarkNum-1 where articleid="+articleid;
                 myCommand.ExecuteNonQuery();
+                myCommand.CommandText="update const set remarkNum=remarkNum-1";
+                myCommand.ExecuteNonQuery();
             }
             else
                 myReader.Close();
-            myCommand.CommandText="update const set remarkNum=remarkNum-1";
-            myCommand.ExecuteNonQuery();
 
 			myCommand.CommandText =myCommandText;
 			myCommand.ExecuteNonQuery();

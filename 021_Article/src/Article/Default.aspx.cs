@@ -401,7 +401,7 @@ namespace Article {
 							if(myConst.OpenNews)Response.Write(" target='_blank'>");
 							else Response.Write(">");
 							Response.Write(title);
-							Response.Write("</td></tr>");
+							Response.Write("</a></td></tr>");
 							Response.Write("<tr><td width=20% style=padding:10px align=center>");
 							Response.Write("<a href='"+ url + "' ");
 							if(myConst.OpenNews)Response.Write(" target='_blank'>");
@@ -438,7 +438,7 @@ namespace Article {
 							if(myConst.OpenNews)Response.Write(" target='_blank'>");
 							else Response.Write(">");
 							Response.Write(title);
-							Response.Write("</td></tr>");
+							Response.Write("</a></td></tr>");
 							Response.Write("<tr><td width=80% style=padding:10px valign=top>");
 							if(summary=="") Response.Write(Encode.NoHtml(content));else Response.Write(summary);
 							Response.Write("<div style=width:100%;text-align:right>");

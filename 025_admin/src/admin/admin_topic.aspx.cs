@@ -80,6 +80,7 @@ namespace Article.Admin
 				}
 				catch
 				{
+					conn.Close();
 					myForm.Visible=false;
 					myLabel.Text="<br>发生错误请重试";	
 				}
@@ -113,10 +114,12 @@ namespace Article.Admin
 				mycommand.ExecuteNonQuery();
 				conn.Close();
 				myLabel.Text="<br>修改专题成功!";
-
+				MyDataGrid.EditItemIndex=-1;
+				BindGrid();
 			}
 			catch
 			{
+				conn.Close();
 				myForm.Visible=false;
 				myLabel.Text="<br>修改专题发生错误";
 				

@@ -147,11 +147,7 @@ namespace Article.Admin{
 					myLabel.Visible=true;
 					return;
 				}
-				myCommand.CommandText="select max(articleid) from article";
-				myReader=myCommand.ExecuteReader();
-				int newarticleid=0;
-				if (myReader.Read()) newarticleid=(int) myReader[0];
-				myReader.Close();
+				int newarticleid=newID;
 				if (newarticleid>0){
 					myCommand.CommandText="update upload set articleid_nc=0,articleid="+newarticleid+" where articleid_nc="+newsID;
 					myCommand.ExecuteNonQuery();

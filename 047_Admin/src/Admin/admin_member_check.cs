@@ -64,11 +64,9 @@ namespace Article.Admin
 					myCommand.CommandText = "update const set ncmembernum=ncmembernum-1";
 					myCommand.ExecuteNonQuery();
 
-					if (MyDataGrid.Items.Count == 1 && MyDataGrid.CurrentPageIndex > 1)
+					if (MyDataGrid.Items.Count == 1 && MyDataGrid.CurrentPageIndex > 0)
 						MyDataGrid.CurrentPageIndex = MyDataGrid.CurrentPageIndex - 1;
 				}
-				if (MyDataGrid.Items.Count == 1 && MyDataGrid.CurrentPageIndex > 0)
-					MyDataGrid.CurrentPageIndex -= 1;
 			}
 			catch (Exception ex)
 			{

@@ -51,17 +51,18 @@ namespace Article.Admin
 			DataSet ds=new DataSet();
 			try
 			{
-				myCommand.CommandText="select article.classid,imgNews,topicid,userid,ppath from article left join Aclass on Aclass.classid=article.classid where articleid="+ArticleID;
+				myCommand.CommandText="select article.classid,imgNews,topicid,userid,ppath,nclassid from article left join Aclass on Aclass.classid=article.classid where articleid="+ArticleID;
 				myReader=myCommand.ExecuteReader();
 				if(myReader.Read())
 				{
 					int ClassID;
 					bool ImgNews;
-					int TopicID;
+					int TopicID,NClassID;
 					string ppath,strClassID;
 					ClassID=(int)myReader["classID"];
 					ImgNews=(bool)myReader["imgNews"];
 					TopicID=(int)myReader["topicID"];
+					NClassID=(int)myReader["nclassid"];
 					ppath=myReader["ppath"].ToString();
 					if(!Convert.IsDBNull(myReader["userid"]))
 						UserID=(int)myReader["userid"];
@@ -93,6 +94,8 @@ namespace Article.Admin
 					ClearCache("article");
 
 					myCommand.CommandText="update Atopic set newsNum=newsNum-1 where topicID="+TopicID;
+					myCommand.ExecuteNonQuery();
+					myCommand.CommandText="update Anclass set narticleNum=narticleNum-1 where nclassid="+NClassID;
 					myCommand.ExecuteNonQuery();
 				}
 				else myReader.Close();
@@ -168,6 +171,8 @@ namespace Article.Admin
 			}
 			else
 				where="";
+			int keyid;
+			int.TryParse(keyword,out keyid);
 				
 			DataSet ds=new DataSet();
 			Pager page;
@@ -184,7 +189,7 @@ namespace Article.Admin
 			if(keyword!="" && where !="")
 			{
 				if(where=="id")
-					myAdapter.SelectCommand.CommandText="select count(*)  from article where articleid="+int.Parse(keyword);
+					myAdapter.SelectCommand.CommandText="select count(*)  from article where articleid="+keyid;
 				else
 					myAdapter.SelectCommand.CommandText="select count(*)  from article where ["+where+"] like '%"+Encode.SqlEncode(keyword)+"%'";
 				myLabel.Text=lang["search_result"]+":<b>"+keyword;
@@ -223,7 +228,7 @@ namespace Article.Admin
 				page.Pages=lang["pager_pages"].ToString();
 				
 				if(where=="id")
-					myAdapter.SelectCommand.CommandText="select articleid from article where articleid="+int.Parse(keyword);
+					myAdapter.SelectCommand.CommandText="select articleid from article where articleid="+keyid;
 				else
 					myAdapter.SelectCommand.CommandText="select articleid from article where ["+where+"] like '%"+Encode.SqlEncode(keyword)+"%' ";
 				
@@ -249,7 +254,7 @@ namespace Article.Admin
 				}
 				
 				if(where=="id")
-					myAdapter.SelectCommand.CommandText="select articleID,title,class,Headline,article.ImgNews,article.classid,remarkNum,userid,permitGroups from Aclass right join article on Aclass.classid=article.classid where articleid="+int.Parse(keyword);
+					myAdapter.SelectCommand.CommandText="select articleID,title,class,Headline,article.ImgNews,article.classid,remarkNum,userid,permitGroups from Aclass right join article on Aclass.classid=article.classid where articleid="+keyid;
 				else
 					myAdapter.SelectCommand.CommandText="select articleID,title,class,Headline,article.ImgNews,article.classid,remarkNum,userid,permitGroups from Aclass right join article on Aclass.classid=article.classid where ["+where+"] like '%"+Encode.SqlEncode(keyword)+"%'  and articleid<="+maxid+" and articleid>="+minid+" order by articleid desc";
 			}

@@ -65,6 +65,7 @@ namespace Article.Admin
 					}
 					catch
 					{
+						myConn.Close();
 						MyForm.Visible=false;
 						myLabel.Text="<br>发生错误";
 					}

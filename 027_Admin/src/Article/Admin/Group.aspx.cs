@@ -68,6 +68,7 @@ namespace Article.Admin {
 		    	myLabel.Text="<br>修改成功！";
 		    }
 		    catch {
+		    	conn.Close();
 		    	myForm.Visible=false;
 		    	myLabel.Text="<br>发生错误请重试";
 		    }
@@ -88,6 +89,7 @@ namespace Article.Admin {
 		  	myLabel.Visible=true;
 		  }
 		  catch {
+		  	conn.Close();
 		  	myForm.Visible=false;
 		  	myLabel.Text="<br>发生错误请重试";
 		  	myLabel.Visible=true;

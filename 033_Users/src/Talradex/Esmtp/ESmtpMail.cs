@@ -108,8 +108,8 @@ namespace Talradex.Esmtp
 						message.Body=htmlBody;
 						message.IsBodyHtml=true;
 					}
-					SmtpClient client=new SmtpClient(host,port);
-					client.Send(message);
+					using(SmtpClient client=new SmtpClient(host,port))
+						client.Send(message);
 				}
 				return true;
 			}

@@ -52,7 +52,7 @@ namespace Article
 			else
 				UrlPath="http://"+Request.Url.Host+":"+Request.Url.Port+Request.Url.AbsolutePath;
 
-			UrlPath=UrlPath.Remove(UrlPath.IndexOf("js.aspx"),7);
+			UrlPath=UrlPath.Remove(UrlPath.IndexOf("js.aspx",StringComparison.OrdinalIgnoreCase),7);
 
 			if(_topType=="adminchart") AdminChart(); 
 			else if(_img==1)
@@ -176,17 +176,17 @@ namespace Article
 						myLine.Append("</font>");
 					}
 					myLine.Append(")</font>");
+				}
 	
-					if(_showNew==1)
-					{
-						ts=System.DateTime.Now-Convert.ToDateTime(myReader["dateandtime"]); 
-						if(ts.TotalHours<=1)
-							myLine.Append(" <img src="+UrlPath+"pic/new1.gif title=1小时内更新>");
-						else if(ts.TotalHours<=12)
-							myLine.Append(" <img src="+UrlPath+"pic/new2.gif title=12小时内更新>");
-						else if(ts.TotalHours<=24)
-							myLine.Append(" <img src="+UrlPath+"pic/new3.gif title=24小时内更新>");
-					}
+				if(_showNew==1)
+				{
+					ts=System.DateTime.Now-Convert.ToDateTime(myReader["dateandtime"]); 
+					if(ts.TotalHours<=1)
+						myLine.Append(" <img src="+UrlPath+"pic/new1.gif title=1小时内更新>");
+					else if(ts.TotalHours<=12)
+						myLine.Append(" <img src="+UrlPath+"pic/new2.gif title=12小时内更新>");
+					else if(ts.TotalHours<=24)
+						myLine.Append(" <img src="+UrlPath+"pic/new3.gif title=24小时内更新>");
 				}
 				myLine.Append("<br>");
 				i++;
@@ -223,7 +223,7 @@ namespace Article
 				{
 					myLine.Append("<tr align=center><td width=180>");
 					strimg=myReader.GetString(2);
-					if(strimg.ToLower().IndexOf("http://")==0)
+					if(strimg.ToLower().IndexOf("http://")==0 || strimg.ToLower().IndexOf("https://")==0)
 						strimg=FlashImg(strimg);
 					else
 						strimg=FlashImg(UrlPath+strimg);
@@ -247,7 +247,7 @@ namespace Article
 				{
 					myLine.Append("<td width=180>");
 					strimg=myReader.GetString(2);
-					if(strimg.ToLower().IndexOf("http://")==0)
+					if(strimg.ToLower().IndexOf("http://")==0 || strimg.ToLower().IndexOf("https://")==0)
 						strimg=FlashImg(strimg);
 					else
 						strimg=FlashImg(UrlPath+strimg);

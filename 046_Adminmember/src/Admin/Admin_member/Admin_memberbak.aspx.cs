@@ -138,8 +138,11 @@ namespace Article.Admin
 
 						if(intGroup!=intGroupID.ToString())
 						{
-							myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
-							myUpdateCmd.ExecuteNonQuery();
+							if(intGroup!="")
+							{
+								myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
+								myUpdateCmd.ExecuteNonQuery();
+							}
 							myUpdateCmd.CommandText="update groups set membernum=membernum+1 where id="+intGroupID;
 							myUpdateCmd.ExecuteNonQuery();
 						}
@@ -148,6 +151,7 @@ namespace Article.Admin
 					}
 					catch
 					{
+						myConn.Close();
 						myForm.Visible=false;
 						myLabel.Text="<br>发生错误请重试";
 					}
@@ -183,8 +187,11 @@ namespace Article.Admin
 				myLabel.Visible=true;
 				myCmd.CommandText="update const set membernum=membernum-1";
 				myCmd.ExecuteNonQuery();
-				myCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
-				myCmd.ExecuteNonQuery();
+				if(intGroup!="")
+				{
+					myCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
+					myCmd.ExecuteNonQuery();
+				}
 			}
 			catch(Exception exc)
 			{

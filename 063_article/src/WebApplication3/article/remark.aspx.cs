@@ -165,6 +165,7 @@ namespace Article
             if(dataRows<1) return;
             pageCount=Convert.ToInt32(Math.Ceiling(
                                 Convert.ToDouble(dataRows)/myConst.PageSize));
+            if(currentPage>pageCount) currentPage=pageCount;
             myCommand.CommandText=sqlRecordNum;
             setStart = dataRows-currentPage*myConst.PageSize;
             if(setStart<0)

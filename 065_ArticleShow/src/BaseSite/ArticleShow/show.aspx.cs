@@ -308,7 +308,7 @@ namespace Article
 			}
 			
 			if(Request.QueryString["page"]!=null) Page=(int)uint.Parse(Request.QueryString["page"]);
-			if(Page>contentArray.Count) Page=1; //恶意查询的处理
+			if(Page>contentArray.Count || Page<1) Page=1; //恶意查询的处理
 
 
 

@@ -92,9 +92,7 @@ namespace Article
 			
 			
 			//当前页号
-			if (Request.QueryString["page"] != null)
-				curPageNO = int.Parse(Request.QueryString["page"]);
-			else
+			if (!int.TryParse(Request.QueryString["page"], out curPageNO))
 				curPageNO = 1;
 
 
@@ -128,6 +126,7 @@ namespace Article
 
 
 			pageMax = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(count) / pageSize));
+			if (curPageNO > pageMax) curPageNO = pageMax;
 
 
 
@@ -140,7 +139,11 @@ namespace Article
 				strSql2 = "&ClassID=" + classID;
 			}
 			else
-				return;
+			{
+				strID	= "select articleID from article where imgnews=-1 order by articleid";
+				strSql = "select " + selTitle + " from article where imgnews=-1 and articleid<=";
+				strSql2 = "";
+			}
 
 
 			DataSet myDs = new DataSet();

@@ -58,6 +58,7 @@ namespace Article.Admin
 					}
 					catch (Exception E2)	
 					{
+						Conn.Close();
 						MyForm.Visible=false;
 						myLabel.Text="<br>发生错误<br>原因:"+System.Web.HttpUtility.HtmlEncode(E2.Message);
 					}

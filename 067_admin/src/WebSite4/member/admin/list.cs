@@ -64,6 +64,7 @@ namespace Article {
                 total = myReader.GetInt32(0);
             }
             else {
+                myReader.Close();
                 return;
             }
             myReader.Close();

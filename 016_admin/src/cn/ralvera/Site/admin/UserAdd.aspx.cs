@@ -48,7 +48,7 @@ namespace Article.Admin
 
                 try {
                     myCommand.ExecuteNonQuery();
-                    myCommand.CommandText = "select max(id) from admin";
+                    myCommand.CommandText = "select @@IDENTITY";
                     myReader = myCommand.ExecuteReader();
                     if(myReader.Read()) id = (int)myReader[0];
                     myLabel.Text = "添加用户 "+ Username.Text + " 成功!";

@@ -229,7 +229,7 @@ namespace Article
         foreach(System.Data.DataRow dr in myDs.Tables["topic"].Rows)
         {
          myCmd.Parameters.Clear();
-         myCmd.Parameters.AddWithValue("?", dr["specialname"].ToString().Replace("'",""));
+         myCmd.Parameters.AddWithValue("?", dr["specialname"].ToString());
          myCmd.Parameters.AddWithValue("?", firstClassid);
          sql = "insert into Atopic (topic, classid) values(?,?)";
          myCmd.CommandText = sql;
