@@ -61,6 +61,7 @@ namespace Article.Tests
 			Assert.Contains("修改成功", done);
 			Assert.Equal("22AF645D1859CB5CA6DA0C484F1F37EA", site.Scalar("select password from admin where username='editor1'"));
 			Assert.Contains("欢迎 editor1", b.Get("admin_main.aspx"));
+			Assert.True(b.Cookies.GetCookies(new Uri(site.BaseUrl))["news_admin"].HttpOnly);
 		}
 
 		[Fact]

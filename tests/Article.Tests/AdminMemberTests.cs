@@ -86,12 +86,13 @@ namespace Article.Tests
 		{
 			Browser b = site.Admin();
 			string done = b.Submit("admin_memberadd.aspx", new Dictionary<string, string> {
-				{ "name", "added1" }, { "password", "pa" }, { "email", "added1@example.com" }, { "question", "q" }, { "answer", "a" }, { "groupid$0", "1" }, { "btPost", "添加" } });
+				{ "name", "added1" }, { "password", "pa" }, { "email", "added1@example.com" }, { "question", "q" }, { "answer", "a" }, { "address", "甲 & 乙" }, { "groupid$0", "1" }, { "btPost", "添加" } });
 			Assert.DoesNotContain("保存失败", done);
 			long id = (long)site.Scalar("select id from member where name='added1'");
 			Assert.Equal("1", site.Scalar("select groupid from member where id=" + id));
 			b.Submit("admin_memberadd.aspx?id=" + id, new Dictionary<string, string> { { "email", "edited1@example.com" }, { "btPost", "修改" } });
 			Assert.Equal("edited1@example.com", site.Scalar("select email from member where id=" + id));
+			Assert.Equal("甲 &amp; 乙", site.Scalar("select address from member where id=" + id));
 			Assert.Contains("登录成功", MemberTests.Login(site.NewBrowser(), "added1", "pa"));
 		}
 
@@ -111,6 +112,20 @@ namespace Article.Tests
 			Assert.Contains("friend2@example.com", mail);
 			Assert.Contains("站务通知", mail);
 			Assert.Contains("<p>你好，<b>朋友</b></p>", mail);
+
+			// Text that fails to send comes back as it was typed.
+			page = b.Get("admin_sendmail.aspx");
+			string failed = Browser.Body(b.PostBack("admin_sendmail.aspx", page, new Dictionary<string, string> {
+				{ "tbMailTo", "no address" }, { "tbMailSubject", "x" }, { "MailBody", "<p>1 &lt; 2</p>" }, { "Submit", "发送" } }));
+			Assert.Contains("value=\"&lt;p&gt;1 &amp;lt; 2&lt;/p&gt;\"", failed);
+
+			// Another browser has no editor: the text the page wrote is sent.
+			Browser other = site.Admin();
+			page = other.Get("admin_sendmail.aspx?mailto=friend3@example.com");
+			mails = site.Mail.Count;
+			Assert.Contains("邮件已发送", Browser.Body(other.PostBack("admin_sendmail.aspx?mailto=friend3@example.com", page, new Dictionary<string, string> {
+				{ "tbMailSubject", "站务" }, { "Submit", "发送" } })));
+			Assert.Contains("friend3 :<br>", site.Mail.Message(mails + 1));
 		}
 	}
 }

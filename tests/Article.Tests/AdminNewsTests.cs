@@ -17,10 +17,10 @@ namespace Article.Tests
 			this.site = site;
 		}
 
-		/// <summary>Adds news through admin_articleAdd.aspx in class 2 and gives back the page that answers.</summary>
-		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "", string titleImg = "")
+		/// <summary>Adds news through admin_articleAdd.aspx in class 2 (from <paramref name="form"/>, an add form opened before) and gives back the page that answers.</summary>
+		public static string AddNews(Browser b, string title, string topicId = "0", string upload = "", string body = "", string titleImg = "", string form = null)
 		{
-			return Browser.Body(b.PostBack("admin_articleAdd.aspx", AddForm(b), new Dictionary<string, string> {
+			return Browser.Body(b.PostBack("admin_articleAdd.aspx", form ?? AddForm(b), new Dictionary<string, string> {
 				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", title }, { "TopicID", topicId }, { "Key", "" }, { "Author", "编辑" },
 				{ "Source", "" }, { "TitleImg", titleImg }, { "Upload", upload }, { "Summary", "" }, { "Body", title + "的正文" + body }, { "Submit", "提交" } }));
 		}
@@ -46,6 +46,7 @@ namespace Article.Tests
 			Assert.Contains("后台新闻一", reader.Get("list.aspx?cid=2"));
 			Assert.Contains("后台新闻一的正文", reader.Get("show.aspx?id=" + id));
 			Assert.Contains("后台新闻一", site.Admin().Get("admin_article.aspx?cid=2"));
+			Assert.Contains("<b>abc", site.Admin().Get("admin_article.aspx?keyword=abc&where=id"));
 		}
 
 		[Fact]
@@ -75,6 +76,15 @@ namespace Article.Tests
 			AddNews(nochk, "审核权限新闻");
 			Browser.Body(nochk.Click("admin_newsCheck.aspx", site.AddAdmin("chk2", "p", 3, "chknews", "1").Get("admin_newsCheck.aspx"), "审核权限新闻", "通过"));
 			Assert.Equal(1L, site.Scalar("select count(*) from article_nc where title='审核权限新闻'"));
+
+			// Rights taken away while the forms are open: neither the add nor the edit is saved.
+			Browser lost = site.AddAdmin("revoked1", "p", 3, "addnews,chgnews", "2");
+			string add = AddForm(lost), edit = lost.Get("admin_articleEdit.aspx?id=" + id);
+			site.Execute("update admin set popedom='' where username='revoked1'");
+			AddNews(lost, "失权新闻", form: add);
+			Assert.Equal(0L, site.Scalar("select count(*) from article_nc where title='失权新闻'"));
+			Browser.Body(lost.PostBack("admin_articleEdit.aspx?id=" + id, edit, new Dictionary<string, string> { { "Title", "失权修改" }, { "Submit", "提交" } }));
+			Assert.Equal("权限新闻一", site.Scalar("select title from article where articleid=" + id));
 		}
 
 		[Fact]
@@ -105,11 +115,13 @@ namespace Article.Tests
 			AddNews(b, "将删除新闻", "0", "", "", "upload/x.jpg");
 			long id = Id("article", "将删除新闻");
 			site.Execute("insert into remark (articleid, username, body) values (" + id + ", 'x', '将删除的评论')");
+			site.Execute("insert into ANclass (nclassid, nclass, classid, narticlenum) values (9, '将删除子类', 2, 1); update article set nclassid=9 where articleid=" + id);
 			string list = b.Get("admin_article.aspx?cid=2");
 			Browser.Body(b.Click("admin_article.aspx?cid=2", list, ">将删除新闻</a>", "删除"));
 			Assert.Equal(0L, site.Scalar("select count(*) from article where articleid=" + id));
 			Assert.Equal(0L, site.Scalar("select count(*) from remark where articleid=" + id));
 			Assert.Equal(plain, site.Scalar("select articleNum from Aclass where classid=2"));
+			Assert.Equal(0L, Convert.ToInt64(site.Scalar("select narticlenum from ANclass where nclassid=9")));
 			Assert.Contains(">会员专享</a>", site.NewBrowser().Get("list.aspx?cid=2"));
 		}
 
@@ -121,6 +133,11 @@ namespace Article.Tests
 			Browser.Body(b.PostBack("admin_topicAdd.aspx", page, new Dictionary<string, string> { { "ClassID", "2" }, { "TopicName", "后台专题" }, { "Submit", "添加" } }));
 			long topic = (long)site.Scalar("select topicid from Atopic where topic='后台专题'");
 			Assert.Contains("javascript:pick(" + topic + ",'后台专题')", b.Get("admin_selTopic.aspx?classid=2&formid=myForm"));
+			// Paging one class's topics while another admin picks from another class.
+			for (int i = 1; i <= 11; i++) site.Execute("insert into Atopic (topic, classid) values ('分页专题" + i.ToString("00") + "', 4)");
+			string own = b.Get("admin_selTopic.aspx?classid=4&formid=myForm");
+			site.Admin().Get("admin_selTopic.aspx?classid=2&formid=myForm");
+			Assert.Contains("分页专题01", Browser.Body(b.Click("admin_selTopic.aspx?classid=4&formid=myForm", own, "分页专题02", "2")));
 
 			string list = b.Get("admin_topic.aspx");
 			string edit = Browser.Body(b.Click("admin_topic.aspx", list, "后台专题", "修改"));

@@ -89,6 +89,13 @@ namespace Article.Tests
 				Assert.Contains("<title>新的站名</title>", site.NewBrowser().Get("default.aspx"));
 				Assert.Contains("新的注册协议", site.NewBrowser().Get("memberreg.aspx"));
 				Assert.Contains("<pagesize>20</pagesize>", File.ReadAllText(Path.Combine(site.Root, "config.cs")));
+
+				// An administrator moved down a class while the form is open saves nothing.
+				Browser demoted = site.AddAdmin("demoted1", "p", 1, null);
+				string form = demoted.Get("admin_config.aspx");
+				site.Execute("update admin set flag=2 where username='demoted1'");
+				Browser.Body(demoted.PostBack("admin_config.aspx", form, new Dictionary<string, string> { { "siteName", "降级站名" }, { "Submit", "保存设置" } }));
+				Assert.DoesNotContain("降级站名", File.ReadAllText(Path.Combine(site.Root, "config.cs")));
 			}
 			finally { site.SetConfig("siteName", "动网新闻"); }
 		}
@@ -114,6 +121,11 @@ namespace Article.Tests
 			Assert.Contains("测试模板", list);
 			Assert.Contains("admin_fileedit.aspx?file=tpl_test.aspx", list);
 			b.Submit("admin_fileedit.aspx?file=tpl_test.aspx", new Dictionary<string, string> { { "Body", "new content" }, { "Submit", "保存" } });
+			Assert.Equal("new content", File.ReadAllText(Path.Combine(site.Root, "tpl_test.aspx")));
+			Browser demoted = site.AddAdmin("demoted2", "p", 1, null);
+			string form = demoted.Get("admin_fileedit.aspx?file=tpl_test.aspx");
+			site.Execute("update admin set flag=2 where username='demoted2'");
+			Browser.Body(demoted.PostBack("admin_fileedit.aspx?file=tpl_test.aspx", form, new Dictionary<string, string> { { "Body", "demoted content" }, { "Submit", "保存" } }));
 			Assert.Equal("new content", File.ReadAllText(Path.Combine(site.Root, "tpl_test.aspx")));
 			Browser.Body(b.Click("admin_template.aspx", list, "测试模板", "删除"));
 			Assert.Equal(0L, site.Scalar("select count(*) from aTemplate where tName='测试模板'"));

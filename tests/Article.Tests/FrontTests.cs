@@ -69,6 +69,8 @@ namespace Article.Tests
 			Assert.Equal(Convert.ToInt64(before) + 1, Convert.ToInt64(site.Scalar("select hits from article where articleid=2")));
 			Assert.Contains("相关新闻", page);
 			Assert.Contains("<a href='show.aspx?id=1&cid=1' >国内要闻一</a>", page);
+			site.Execute("insert into article (articleid, title, content, classid) values (130, '分页文章', '第一页[dvnews_page]第二页', 1)");
+			Assert.Contains("第一页", site.NewBrowser().Get("show.aspx?id=130&page=0"));
 		}
 
 		[Fact]
@@ -105,6 +107,7 @@ namespace Article.Tests
 			Assert.Contains("新的评论内容", after);
 			Assert.Contains("读者乙", after);
 			Assert.Contains("remarked", b.Cookies.GetCookieHeader(new Uri(site.BaseUrl)));
+			Assert.Contains("第一条评论", site.NewBrowser().Get("remark.aspx?id=1&page=9"));
 		}
 
 		[Fact]
@@ -113,6 +116,7 @@ namespace Article.Tests
 			string js = site.NewBrowser().Get("js.aspx?type=new&num=30&ClassID=4");
 			Assert.StartsWith("document.write(\"", js);
 			Assert.Contains(">分页新闻21</a>", js);
+			Assert.Contains("pic/new1.gif", site.NewBrowser().Get("js.aspx?type=new&num=1&ClassID=4&showNew=1&showDate=0&showHits=0"));
 			Assert.DoesNotContain("国内要闻一", js);
 		}
 
@@ -132,13 +136,17 @@ namespace Article.Tests
 			Assert.Contains("国际图片", list);
 			Assert.Contains("图片摘要", list);
 			Assert.DoesNotContain("国际图片", b.Get("imglist.aspx?cid=1"));
+			Assert.Contains("国际图片", b.Get("imglist.aspx"));
+			Assert.Contains("国际图片", b.Get("imglist.aspx?cid=2&page=9"));
 		}
 
 		[Fact]
 		public void TopicIndexAndTopicListShowTheTopicsOfAClass()
 		{
 			Browser b = site.NewBrowser();
+			site.Execute("insert into Atopic (topic, classid) values ('研发 & 设计', 2)");
 			string index = b.Get("topicindex.aspx");
+			Assert.Contains(">研发 &amp; 设计</a>", index);
 			Assert.Contains("<a href=list.aspx?topicid=1 target=_blank>测试专题</a>", index);
 			Assert.Contains("topiclist.aspx?classid=1", index);
 			Assert.Contains("测试专题", b.Get("topiclist.aspx?classid=1"));

@@ -48,6 +48,7 @@ namespace Article.Tests
 			Assert.DoesNotContain("newsMember", Cookie(b));
 			Assert.Contains("登录成功", Login(b, "READER1", "pass1"));
 			Assert.Contains("membername=READER1", Cookie(b));
+			Assert.True(b.Cookies.GetCookies(new Uri(site.BaseUrl))["newsMember"].HttpOnly);
 			Assert.Contains("value=\"reader1\"", b.Get("membermodify.aspx"));
 			Assert.Equal(System.Net.HttpStatusCode.Found, b.GetResponse("logout.aspx").StatusCode);
 			Assert.DoesNotContain("newsMember", Cookie(b));
@@ -127,9 +128,11 @@ namespace Article.Tests
 			string page = b.Get("membermodify.aspx");
 			Assert.Contains("modify1@example.com", page);
 			string after = Browser.Body(b.PostBack("membermodify.aspx", page, new Dictionary<string, string> {
-				{ "oldpass", "pm" }, { "password", "" }, { "email", "changed1@example.com" }, { "btPost", "修改" } }));
+				{ "oldpass", "pm" }, { "password", "" }, { "email", "changed1@example.com" }, { "city", "甲 & 乙" }, { "btPost", "修改" } }));
 			Assert.Contains("资料修改成功", after);
 			Assert.Equal("changed1@example.com", site.Scalar("select email from member where name='modify1'"));
+			Browser.Body(b.PostBack("membermodify.aspx", b.Get("membermodify.aspx"), new Dictionary<string, string> { { "oldpass", "pm" }, { "btPost", "修改" } }));
+			Assert.Equal("甲 &amp; 乙", site.Scalar("select city from member where name='modify1'"));
 		}
 
 		[Fact]

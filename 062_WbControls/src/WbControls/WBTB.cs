@@ -204,7 +204,7 @@ namespace WbControls
 			c.Append("\" id=\"");
 			c.Append(hiddenid);
 			c.Append("\" value=\"");
-			c.Append(HttpUtility.HtmlAttributeEncode(ViewStateText));
+			c.Append(HttpUtility.HtmlEncode(ViewStateText));
 			c.Append("\">");
 			// 隐藏的Text输入 END
 			c.Append("<table ID='WBTB_Container' class=\"WBTB_Body\" width=550 height=300 cellpadding=3 cellspacing=0 border=0>\n");
@@ -496,7 +496,7 @@ namespace WbControls
 			sb.Append("\" id=\"");
 			sb.Append(hiddenid);
 			sb.Append("\" value=\"");
-			sb.Append(HttpUtility.HtmlAttributeEncode(ViewStateText));
+			sb.Append(HttpUtility.HtmlEncode(ViewStateText));
 			sb.Append("\">");
 			sb.Append("<table style='border:1px dotted #CCCCCC; font-size:9pt; font-family:arial;' bgcolor='#e9e9e9' width=300 height=130 border=0>");
 			sb.Append("<tr height=30 bgcolor='#CCCCCC'><td align='center' ><span style='color:white;font-size:13pt;'><b>WBTextBox Control</b></span></td></tr>");
