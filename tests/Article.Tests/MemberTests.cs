@@ -166,6 +166,11 @@ namespace Article.Tests
 			Assert.Contains("添加新闻成功", done);
 			Assert.Equal(1L, site.Scalar("select count(*) from article_nc where title='会员投稿一' and classid=2 and memberid=(select id from member where name='writer1')"));
 			Assert.Equal(0L, site.Scalar("select count(*) from article where title='会员投稿一'"));
+			page = b.Get("MemberNewsAdd.aspx");
+			b.GetResponse("logout.aspx");
+			Browser.Body(b.PostBack("MemberNewsAdd.aspx", page, new Dictionary<string, string> {
+				{ "ClassID", "2" }, { "NClassID", "0" }, { "Title", "会员投稿二" }, { "TopicID", "0" }, { "Body", "投稿正文" }, { "Submit", "提交" } }));
+			Assert.Equal(0L, site.Scalar("select count(*) from article_nc where title='会员投稿二'"));
 		}
 
 		[Fact]

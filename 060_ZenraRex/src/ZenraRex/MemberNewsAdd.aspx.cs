@@ -89,7 +89,7 @@ namespace Article
 		public void Submit_OnClick(Object sender, EventArgs E) 
 		{		
 
-			if (Page.IsValid)
+			if (Page.IsValid && theMember.Loged)
 			{
 				string UploadList=Upload.Value;
 
