@@ -1,4 +1,4 @@
-<?xml version="1.0" encoding="utf-8"?>
+﻿<?xml version="1.0" encoding="utf-8"?>
 <dvnews>
   <const>
     <pagesize>20</pagesize>
@@ -15,12 +15,16 @@
     <siteUrl>http://127.0.0.1:8080/</siteUrl>
     <siteEmail>webmaster@localhost</siteEmail>
     <liststyle>1</liststyle>
-    <newsAd></newsAd>
-    <headAd></headAd>
-    <siteLogo></siteLogo>
+    <newsAd>
+    </newsAd>
+    <headAd>
+    </headAd>
+    <siteLogo>
+    </siteLogo>
     <footer>动网新闻 版权所有 </footer>
     <remarkInterval>1</remarkInterval>
-    <remarkHide></remarkHide>
+    <remarkHide>
+    </remarkHide>
     <dateFormat>yyyy-MM-dd</dateFormat>
     <charset>utf-8</charset>
     <memberRegStop>false</memberRegStop>
@@ -31,6 +35,7 @@
     <bindNum>10</bindNum>
     <anyoneCanAdd>false</anyoneCanAdd>
     <languageFile>language.xml</languageFile>
-    <sqlConn></sqlConn>
+    <sqlConn>
+    </sqlConn>
   </const>
 </dvnews>

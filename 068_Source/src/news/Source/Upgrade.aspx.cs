@@ -146,7 +146,7 @@ namespace Article
 
 			foreach(string d in files)
 			{
-				string strTemp = myConst.UploadPath+"/" + d.Substring(d.LastIndexOf("/")+1);
+				string strTemp = myConst.UploadPath+"/" + Path.GetFileName(d);
 				bool haveFind=false;
 				int articleID=0;
 				int articleIDnc=0;
