@@ -41,9 +41,10 @@ namespace Article.Admin
 				g = Graphics.FromImage(myimg);
 
 				// fill image with color
-				g.FillRectangle(new SolidBrush(Color.White), 
+				g.FillRectangle(Brushes.White, 
 					new Rectangle(0, 0, vwidth, vheight));
-				g.DrawString(verify, f, new SolidBrush(Color.Black), 0, 0);
+				g.DrawString(verify, f, Brushes.Black, 0, 0);
+				f.Dispose();
 
 
 

@@ -86,6 +86,7 @@ namespace Article
 					strQuery+="hits "+strFrom+" order by hits desc, articleID ";
 					break;
 				case "new":
+				default:
 					strQuery+="hits "+strFrom+" order by articleID desc";
 					break;
 				case "dayhot":
