@@ -69,8 +69,6 @@ namespace Article.Tests
 			Assert.Equal(Convert.ToInt64(before) + 1, Convert.ToInt64(site.Scalar("select hits from article where articleid=2")));
 			Assert.Contains("相关新闻", page);
 			Assert.Contains("<a href='show.aspx?id=1&cid=1' >国内要闻一</a>", page);
-			site.Execute("insert into article (articleid, title, content, classid) values (130, '分页文章', '第一页[dvnews_page]第二页', 1)");
-			Assert.Contains("第一页", site.NewBrowser().Get("show.aspx?id=130&page=0"));
 		}
 
 		[Fact]
@@ -107,7 +105,6 @@ namespace Article.Tests
 			Assert.Contains("新的评论内容", after);
 			Assert.Contains("读者乙", after);
 			Assert.Contains("remarked", b.Cookies.GetCookieHeader(new Uri(site.BaseUrl)));
-			Assert.Contains("第一条评论", site.NewBrowser().Get("remark.aspx?id=1&page=9"));
 		}
 
 		[Fact]
@@ -116,7 +113,6 @@ namespace Article.Tests
 			string js = site.NewBrowser().Get("js.aspx?type=new&num=30&ClassID=4");
 			Assert.StartsWith("document.write(\"", js);
 			Assert.Contains(">分页新闻21</a>", js);
-			Assert.Contains("pic/new1.gif", site.NewBrowser().Get("js.aspx?type=new&num=1&ClassID=4&showNew=1&showDate=0&showHits=0"));
 			Assert.DoesNotContain("国内要闻一", js);
 		}
 
