@@ -242,10 +242,10 @@ namespace Article.Admin
 					StartID=myConst.PageSize;
 				myAdapter.Fill(ds,StartNum,StartID,"maxid");	//只取得当前页的ID	
 
-				if(((DataTable)ds.Tables["maxid"]).Rows.Count>0)
+				if(ds.Tables["maxid"].Rows.Count>0)
 				{
 					minid=(int)ds.Tables["maxid"].Rows[0][0];
-					maxid=(int)ds.Tables["maxid"].Rows[((DataTable)ds.Tables["maxid"]).Rows.Count-1][0];
+					maxid=(int)ds.Tables["maxid"].Rows[ds.Tables["maxid"].Rows.Count-1][0];
 				}
 				else
 				{
@@ -270,10 +270,10 @@ namespace Article.Admin
 				StartID=myConst.PageSize;
 				StartNum=(i-1)*myConst.PageSize;
 				myAdapter.Fill(ds,StartNum,StartID,"maxid");	//只取得当前页的ID
-				if(((DataTable)ds.Tables["maxid"]).Rows.Count>0)
+				if(ds.Tables["maxid"].Rows.Count>0)
 				{
 					maxid=(int)ds.Tables["maxid"].Rows[0][0];
-					minid=(int)ds.Tables["maxid"].Rows[((DataTable)ds.Tables["maxid"]).Rows.Count-1][0];
+					minid=(int)ds.Tables["maxid"].Rows[ds.Tables["maxid"].Rows.Count-1][0];
 				}
 				else
 				{
