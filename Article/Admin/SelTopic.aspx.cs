@@ -44,10 +44,10 @@ namespace Article.Admin
 		public void BindGrid(){
 			string strSql="select * from ATopic where Atopic.classid="+classid+" order by topicid desc";
 			OleDbConnection objCn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter objCmd=new OleDbDataAdapter(strSql,objCn);
+			OleDbDataAdapter objAdapter=new OleDbDataAdapter(strSql,objCn);
 			DataSet objDs=new DataSet();
 
-			objCmd.Fill(objDs,"Atopic");
+			objAdapter.Fill(objDs,"Atopic");
 
 			MyDataGrid.DataSource=objDs.Tables["Atopic"].DefaultView;
 			MyDataGrid.PagerStyle.Mode=PagerMode.NumericPages;
