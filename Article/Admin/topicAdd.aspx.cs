@@ -31,9 +31,9 @@ namespace Article.Admin
 				{
 					string myQuery = "select * from Aclass order by orderID";
 					OleDbConnection myConn = new OleDbConnection(myConst.ConnString);
-					OleDbDataAdapter myCommand = new OleDbDataAdapter(myQuery,myConn);				
+					OleDbDataAdapter myDataAdapter = new OleDbDataAdapter(myQuery,myConn);				
 					DataSet myDataSet = new DataSet();
-					myCommand.Fill(myDataSet,"Aclass");
+					myDataAdapter.Fill(myDataSet,"Aclass");
 					ClassID.DataSource=myDataSet;
 					ClassID.DataTextField="class";
 					ClassID.DataValueField="classid";
