@@ -44,11 +44,11 @@ namespace Talradex.Consts
 		public int StyleID;
 		public int BindNum;
 
-		public MyConst(string s)
+		public MyConst(string path)
 		{
-			DataSet dc=new DataSet("动网文章"); 
-			dc.ReadXml(s+"\\config.cs");
-			DataTable dt=dc.Tables[0]; 
+			DataSet ds=new DataSet("动网文章"); 
+			ds.ReadXml(path+"\\config.cs");
+			DataTable dt=ds.Tables[0]; 
 			PageSize=Convert.ToInt32(dt.Rows[0]["pagesize"]);
 			UploadPath=dt.Rows[0]["uploadpath"].ToString();
 			UploadType=dt.Rows[0]["uploadtype"].ToString();
@@ -81,7 +81,7 @@ namespace Talradex.Consts
 			AnyoneCanAdd=Convert.ToBoolean(dt.Rows[0]["anyoneCanAdd"]);
 			LanguageFile=dt.Rows[0]["languageFile"].ToString();
 			StyleID=0;
-			ConnString = "provider=Microsoft.Jet.OLEDB.4.0; Data Source="+s+"/"+DatabaseName;
+			ConnString = "provider=Microsoft.Jet.OLEDB.4.0; Data Source="+path+"/"+DatabaseName;
 		}
 		public MyConst() {}
 		public MyConst(MyConst src)
