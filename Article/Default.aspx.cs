@@ -73,7 +73,7 @@ namespace Article {
 	
 		public void ImgHeadline(int topNum,string type,int width)
 		{
-			string a;
+			string img;
 			DataView dv;
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.Append("newsImgHeadline");
@@ -133,11 +133,11 @@ namespace Article {
 						break;
 					case "verticle":		//垂直
 						Response.Write("<tr><td align=center>");
-						a = FlashImg( titleimg );
+						img = FlashImg( titleimg );
 						Response.Write("<a href='"+ url + "' ");
 						if(myConst.OpenNews)Response.Write(" target='_blank'>");		//支持用户打开新窗口
 						else Response.Write(">");
-						Response.Write(a);
+						Response.Write(img);
 						Response.Write("</a><br><span style='width:90%'>");
 						Response.Write(ImgLock(permitgroups!=""));
 						Response.Write("<a href='"+ url + "' ");
@@ -212,10 +212,10 @@ namespace Article {
 		}
 		protected DataView DVheadline(int topNum,bool imgheadline,string listCacheName)
 		{
-			string k;
+			string key;
 			DataSet ds = new DataSet();
 			int minID;
-			k = topNum + "_" + imgheadline;
+			key = topNum + "_" + imgheadline;
 			//先看看cache中是否有代表列表的dataview
 			Hashtable listCache = (Hashtable)Cache[listCacheName];
 			//假如cache已经更新了，不用重新检索
@@ -224,8 +224,8 @@ namespace Article {
 			//检索cache中maxid,缩短检索的资料量
 			Hashtable indexCache = (Hashtable)Cache[CacheName.HeadlineMinID];
 			if(indexCache == null) indexCache = new Hashtable();
-			if(indexCache[k]==null) minID = 1;
-			else minID = (int)indexCache[k];
+			if(indexCache[key]==null) minID = 1;
+			else minID = (int)indexCache[key];
 			minID = 1;
 			//检索出数据
 			if(imgheadline == false)
@@ -243,8 +243,8 @@ namespace Article {
 				minID = (int)ds.Tables[0].Rows[ds.Tables[0].Rows.Count-1]["articleid"];
 			else
 				minID = 1;
-			if(indexCache[k]==null)indexCache.Add(k,minID);
-			else indexCache[k] = minID;
+			if(indexCache[key]==null)indexCache.Add(key,minID);
+			else indexCache[key] = minID;
 			Cache[CacheName.HeadlineMinID] = indexCache;
 			//更新listCache
 			if(listCache == null)
