@@ -55,19 +55,19 @@ namespace Article.Admin
 			//SQL查询语句，MyDataGrid的DataKeyField值就是记录行的查询关键字
 			String strSQL;
 			int classID;
-			strSQL="select newsNum,classid from ATopic where topicid="+MyDataGrid.DataKeys[(int)e.Item.ItemIndex];
+			strSQL="select newsNum,classid from ATopic where topicid="+MyDataGrid.DataKeys[e.Item.ItemIndex];
 			OleDbConnection conn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter objCommand = new OleDbDataAdapter(strSQL,conn);
-			DataSet UsersTable=new DataSet();
-			objCommand.Fill(UsersTable,"topic");
-			if((int)UsersTable.Tables[0].Rows[0][0]>0)
+			OleDbDataAdapter objAdapter = new OleDbDataAdapter(strSQL,conn);
+			DataSet ds=new DataSet();
+			objAdapter.Fill(ds,"topic");
+			if((int)ds.Tables[0].Rows[0][0]>0)
 			{
 				myLabel.Text="不能删除有新闻的专题，请先删除该专题下的新闻！";	
 			}
 			else
 			{
-				classID=(int)UsersTable.Tables[0].Rows[0][1];
-				strSQL="Delete from Atopic where topicid="+MyDataGrid.DataKeys[(int)e.Item.ItemIndex];
+				classID=(int)ds.Tables[0].Rows[0][1];
+				strSQL="Delete from Atopic where topicid="+MyDataGrid.DataKeys[e.Item.ItemIndex];
 				OleDbCommand mycommand=new OleDbCommand(strSQL,conn);
 				try
 				{
@@ -102,7 +102,7 @@ namespace Article.Admin
 			
 			//建立SQL命令
 			String strSQL = "update ATopic set Topic=?"
-				+" where topicID=" + MyDataGrid.DataKeys[(int)e.Item.ItemIndex];
+				+" where topicID=" + MyDataGrid.DataKeys[e.Item.ItemIndex];
 			//新建Connection和Command对象
 			OleDbConnection conn=new OleDbConnection(myConst.ConnString);
 			OleDbCommand mycommand=new OleDbCommand(strSQL,conn);
@@ -136,11 +136,11 @@ namespace Article.Admin
 			string	SQLstmt="select * from Aclass inner join ATopic on Aclass.classID=ATopic.classID order by class";
 			OleDbConnection myConn;
 			myConn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter objCommand = new OleDbDataAdapter(SQLstmt,myConn);
-			DataSet UsersTable=new DataSet();
-			objCommand.Fill(UsersTable,"Aclass");
+			OleDbDataAdapter objAdapter = new OleDbDataAdapter(SQLstmt,myConn);
+			DataSet ds=new DataSet();
+			objAdapter.Fill(ds,"Aclass");
 
-			MyDataGrid.DataSource = UsersTable.Tables["Aclass"].DefaultView;
+			MyDataGrid.DataSource = ds.Tables["Aclass"].DefaultView;
 			MyDataGrid.PagerStyle.Mode=PagerMode.NumericPages;
 			MyDataGrid.PageSize=myConst.PageSize;
 			MyDataGrid.DataBind();
