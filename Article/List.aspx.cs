@@ -62,7 +62,7 @@ namespace Article
 			DataView dv=new DataView(dtClass );
 			dv.AllowDelete=true;
 		
-			int iPage,PageCount,iCount=0,id1,id2,i;
+			int iPage,PageCount,iCount=0,maxID,minID,i;
 			if (Request.QueryString["page"]!=null)
 				iPage=Int32.Parse(Request.QueryString["page"]);
 			else
@@ -115,7 +115,7 @@ namespace Article
 			}
 			else
 			{
-				int record,record2;
+				int startRecord,maxRecords;
 				if (classID>0) //如果栏目ID大于0，则按照栏目查找
 				{
 					#region 栏目分页语句
@@ -138,21 +138,21 @@ namespace Article
 
 				DataSet ds=new DataSet();
 				myCommand.CommandText=sqlPk ;
-				record=((iPage-1)*myConst.PageSize);
-				record2=myConst.PageSize;
+				startRecord=((iPage-1)*myConst.PageSize);
+				maxRecords=myConst.PageSize;
 				ConnOpen();
-				myAdapter.Fill(ds,record,record2,"maxid");
+				myAdapter.Fill(ds,startRecord,maxRecords,"maxid");
 				if (ds.Tables["maxid"].Rows.Count>0)
 				{
-					id1=(int)ds.Tables["maxid"].Rows[0][0];
-					id2=(int)ds.Tables["maxid"].Rows[ds.Tables["maxid"].Rows.Count-1][0];
+					maxID=(int)ds.Tables["maxid"].Rows[0][0];
+					minID=(int)ds.Tables["maxid"].Rows[ds.Tables["maxid"].Rows.Count-1][0];
 				}
 				else
 				{
-					id1=0;
-					id2=0;
+					maxID=0;
+					minID=0;
 				}
-				myCommand.CommandText=sql+id1+" and articleid >="+id2+" order by articleid desc";
+				myCommand.CommandText=sql+maxID+" and articleid >="+minID+" order by articleid desc";
 				ConnOpen();
 				myReader=myCommand.ExecuteReader();
 				i=0;
