@@ -45,11 +45,11 @@ namespace Article.Admin {
 	    remarks=((TextBox)e.Item.FindControl("Remarks")).Text.Replace("'","");
 	    strTemp="select count(*) from groups where name=? and id<>?";
 	    OleDbConnection conn=new OleDbConnection(myConst.ConnString);
-	    OleDbDataAdapter myCommand = new OleDbDataAdapter(strTemp,conn);
-	    myCommand.SelectCommand.Parameters.AddWithValue("@name",name);
-	    myCommand.SelectCommand.Parameters.AddWithValue("@id",MyDataGrid.DataKeys[e.Item.ItemIndex]);
+	    OleDbDataAdapter objAdapter = new OleDbDataAdapter(strTemp,conn);
+	    objAdapter.SelectCommand.Parameters.AddWithValue("@name",name);
+	    objAdapter.SelectCommand.Parameters.AddWithValue("@id",MyDataGrid.DataKeys[e.Item.ItemIndex]);
 	    DataSet ds =new DataSet();
-	    myCommand.Fill(ds,"group");
+	    objAdapter.Fill(ds,"group");
 	    if ((int)ds.Tables[0].Rows[0][0]>0) myLabel.Text="会员组名 "+name+" 已经存在！";
 	    else {	    	
 	    	strTemp="update groups set name=?,";
@@ -83,7 +83,7 @@ namespace Article.Admin {
 		  myDB.Parameters.AddWithValue("@id",MyDataGrid.DataKeys[e.Item.ItemIndex]);
 		  try {
 		  	conn.Open();
-		  	myDB.ExecuteNonQuery();;
+		  	myDB.ExecuteNonQuery();
 		  	conn.Close();
 		  	myLabel.Text="<br>删除成功！";
 		  	myLabel.Visible=true;
@@ -101,9 +101,9 @@ namespace Article.Admin {
 	  		string strTemp;
 		    strTemp="select * from groups";
 		    OleDbConnection conn=new OleDbConnection(myConst.ConnString);
-		    OleDbDataAdapter myCommand = new OleDbDataAdapter(strTemp,conn);
+		    OleDbDataAdapter objAdapter = new OleDbDataAdapter(strTemp,conn);
 		    DataSet ds =new DataSet();
-		    myCommand.Fill(ds,"group");
+		    objAdapter.Fill(ds,"group");
 		    MyDataGrid.DataSource=ds.Tables["group"].DefaultView;
 		    MyDataGrid.DataBind();	  
 	  }
