@@ -65,7 +65,7 @@ namespace Talradex.Users
 		{
 			if (username =="" || password =="") return;
 			//检验用户名密码是否正确
-			string sqlstr = "select flag,id, popedom, classids, nclassids, username, password, email from admin where username=? ";;
+			string sqlstr = "select flag,id, popedom, classids, nclassids, username, password, email from admin where username=? ";
 			OleDbConnection aConnection = new OleDbConnection(_connString);
 			OleDbCommand aCommand=new OleDbCommand(sqlstr , aConnection);
 			aCommand.Parameters.AddWithValue("?", (object)username ?? DBNull.Value);
