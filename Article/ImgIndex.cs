@@ -17,12 +17,12 @@ namespace Article
 
 		public void GetList()
 		{
-			string mySQL = null;
+			string cachedList = null;
 			StringBuilder sbCacheName = new StringBuilder();
 			sbCacheName.Append(Talradex.Consts.CacheName.ImgIndex);
-			mySQL = (string)Cache[sbCacheName.ToString()];
-			if (mySQL != null) {
-				Response.Write(mySQL);
+			cachedList = (string)Cache[sbCacheName.ToString()];
+			if (cachedList != null) {
+				Response.Write(cachedList);
 				return;
 			}
 			System.Data.DataTable DT = DTclass();
