@@ -83,8 +83,8 @@ namespace Article
 
 		public void GetList()
 		{
-			string	strSql,strSql2,strID,imgHtml;
-			int		curPageNO,pageStart,sql;
+			string	strSql,pagerQuery,strID,imgHtml;
+			int		curPageNO,pageStart,maxRecords;
 			int		pageSize	= 6;
 			int		pageMax,pageMin,count;
 			
@@ -136,24 +136,24 @@ namespace Article
 			{
 				strID	= "select articleID from article where imgnews=-1 and ClassID=" + classID + " order by articleid";
 				strSql = "select " + selTitle + " from article where imgnews=-1 and Classid=" + classID +"  and articleid<=";
-				strSql2 = "&ClassID=" + classID;
+				pagerQuery = "&ClassID=" + classID;
 			}
 			else
 			{
 				strID	= "select articleID from article where imgnews=-1 order by articleid";
 				strSql = "select " + selTitle + " from article where imgnews=-1 and articleid<=";
-				strSql2 = "";
+				pagerQuery = "";
 			}
 
 
 			DataSet myDs = new DataSet();
 			myCommand.CommandText = strID;
 			pageStart	= count - curPageNO * pageSize;
-			if (pageStart<0) { sql=pageSize + pageStart; pageStart= 0;} 
+			if (pageStart<0) { maxRecords=pageSize + pageStart; pageStart= 0;} 
 
-			else sql=pageSize; 
+			else maxRecords=pageSize; 
 
-			myAdapter.Fill(myDs,pageStart,sql,"maxid");
+			myAdapter.Fill(myDs,pageStart,maxRecords,"maxid");
 			if ( myDs.Tables["maxid"].Rows.Count >0)
 			{
 				pageMin	= int.Parse(myDs.Tables["maxid"].Rows[0][0].ToString());
@@ -344,7 +344,7 @@ namespace Article
 			}
 			Response.Write("</table>");
 			myReader.Close();
-			Talradex.Pager.Pager myPager=new Talradex.Pager.Pager(curPageNO,count,pageSize,strSql2);			
+			Talradex.Pager.Pager myPager=new Talradex.Pager.Pager(curPageNO,count,pageSize,pagerQuery);			
 			Response.Write("<table width=95% align=center height=40><tr><td align=center>");
 			Response.Write(myPager.Text);
 			Response.Write("</td></tr></table>");
