@@ -74,13 +74,13 @@ namespace Article.Admin {
 
 					myCommand.CommandText=sql;
 					myCommand.ExecuteNonQuery();
-					HttpCookie username_c=new HttpCookie("news_admin");
-					username_c.Expires=DateTime.Now.AddHours(1);
-					username_c.Path=Request.ApplicationPath;
-					username_c.HttpOnly=true;
-					username_c["username"]=Username_C;
-					username_c["password"]=newpsw;
-					Response.Cookies.Add(username_c);
+					HttpCookie adminCookie=new HttpCookie("news_admin");
+					adminCookie.Expires=DateTime.Now.AddHours(1);
+					adminCookie.Path=Request.ApplicationPath;
+					adminCookie.HttpOnly=true;
+					adminCookie["username"]=Username_C;
+					adminCookie["password"]=newpsw;
+					Response.Cookies.Add(adminCookie);
 					myLabel.Text="修改成功";
 				}
 			}
