@@ -204,7 +204,7 @@ namespace Article.Admin{
 		public int newID=0;
 		private void BindGrid()
 		{
-			int pagecount,maxpage,maxid,minid,offeset,pagerows;
+			int curPage,maxpage,maxid,minid,offset,pagerows;
 			string keyword="";
 			string where="";
 
@@ -236,25 +236,25 @@ namespace Article.Admin{
 			maxpage = System.Convert.ToInt32(Math.Ceiling((System.Convert.ToDouble(totalcount))/myConst.PageSize));
 
 			if (Request.QueryString["page"] != null)
-				pagecount = int.Parse(Request.QueryString["page"]);
-			else pagecount = 1;
+				curPage = int.Parse(Request.QueryString["page"]);
+			else curPage = 1;
 
-			if (pagecount >  maxpage) pagecount = 1;
+			if (curPage >  maxpage) curPage = 1;
 
 			if (keyword!="" && where !="")
 			{
-				Pager myPager=new Pager(pagecount,(int)ds.Tables[0].Rows[0][0],myConst.PageSize,"&keyword="+ keyword + "&where="+ where);
+				Pager myPager=new Pager(curPage,(int)ds.Tables[0].Rows[0][0],myConst.PageSize,"&keyword="+ keyword + "&where="+ where);
 
 				myAdapter.SelectCommand.CommandText="select articleID from article_nc where "+where+" like '%"+Encode.SqlEncode(keyword)+"%' ";
 
-				offeset=totalcount-pagecount*myConst.PageSize;
-				if (offeset<0){
-					pagerows=myConst.PageSize+offeset;
-					offeset=0;
+				offset=totalcount-curPage*myConst.PageSize;
+				if (offset<0){
+					pagerows=myConst.PageSize+offset;
+					offset=0;
 				}
 				else pagerows=myConst.PageSize;
 				
-				myAdapter.Fill(ds,offeset,pagerows,"maxid");
+				myAdapter.Fill(ds,offset,pagerows,"maxid");
 				if (ds.Tables["maxid"].Rows.Count>0) 
 				{
 					minid=(int) ds.Tables["maxid"].Rows[0][0];
@@ -272,12 +272,12 @@ namespace Article.Admin{
 			}
 			else
 			{
-				Pager myPager=new Pager(pagecount,(int) ds.Tables[0].Rows[0][0],myConst.PageSize,"");
+				Pager myPager=new Pager(curPage,(int) ds.Tables[0].Rows[0][0],myConst.PageSize,"");
 				myAdapter.SelectCommand.CommandText="select articleid from article_nc order by articleid desc";
-				offeset=(pagecount-1)*myConst.PageSize;
+				offset=(curPage-1)*myConst.PageSize;
 				pagerows=myConst.PageSize;
 
-				myAdapter.Fill(ds,offeset,pagerows,"maxid");
+				myAdapter.Fill(ds,offset,pagerows,"maxid");
 				if (ds.Tables["maxid"].Rows.Count>0) 
 				{
 					maxid=(int) ds.Tables["maxid"].Rows[0][0];
