@@ -48,14 +48,12 @@ public class FileEdit : BasePage
 		   else if(!Page.IsPostBack)
 		   {
 		   	literalTitle.Text = lang["edit_file"] + file;
-	             string result = ReadFile(file);
-	             Body.Text = result;
+	             Body.Text = ReadFile(file);
 	        }
 	}
 	public void Submit_OnClick(object sender, System.EventArgs e)
 	{
-		string mybody= Body.Text;
-		WriteFile(file,mybody);
+		WriteFile(file,Body.Text);
 		myLabel.Text = lang["modify_success"].ToString();
 	}
 	public string ReadFile(string path)
