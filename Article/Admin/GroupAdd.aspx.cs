@@ -32,10 +32,10 @@ namespace Article.Admin
 			{
 				string sqlstr="select count(*) from groups where name=?";
 				OleDbConnection Conn = new OleDbConnection(myConst.ConnString);
-				OleDbDataAdapter Cmd = new OleDbDataAdapter(sqlstr,Conn);
-				Cmd.SelectCommand.Parameters.AddWithValue("@name",Groupname.Text);
+				OleDbDataAdapter Adapter = new OleDbDataAdapter(sqlstr,Conn);
+				Adapter.SelectCommand.Parameters.AddWithValue("@name",Groupname.Text);
 				DataSet ds = new DataSet();
-				Cmd.Fill(ds);
+				Adapter.Fill(ds);
 				if ((int)ds.Tables[0].Rows[0][0]>0)
 					myLabel.Text ="<br>用户组 "+System.Web.HttpUtility.HtmlEncode(Groupname.Text)+" 已经存在";
 				else
