@@ -77,7 +77,7 @@ namespace Article.Admin
 		{
 			myLabel.Visible=true;
 			string strSQL,UserPassword="",UserName,UserMail,UserMemo;
-			string intGroup="";int intGroupID;
+			string oldGroups="";int intGroupID;
 			int theID=(int)MyDataGrid.DataKeys[e.Item.ItemIndex];
 			UserName=((System.Web.UI.WebControls.TextBox)(e.Item.FindControl("Membername"))).Text.Replace("'","");
 			UserPassword=((System.Web.UI.WebControls.TextBox)(e.Item.FindControl("Password"))).Text;
@@ -89,24 +89,24 @@ namespace Article.Admin
 			
 			strSQL="select count(*) from member where name=? and id<>"+theID;
 			OleDbConnection myConn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter myCmd=new OleDbDataAdapter(strSQL,myConn);
+			OleDbDataAdapter objAdapter=new OleDbDataAdapter(strSQL,myConn);
 			OleDbCommand myUpdateCmd=new OleDbCommand(strSQL,myConn);
 			myUpdateCmd.Parameters.AddWithValue("name",UserName);
-			myCmd.SelectCommand=myUpdateCmd;
+			objAdapter.SelectCommand=myUpdateCmd;
 			DataSet ds=new DataSet();
-			myCmd.Fill(ds,"member");
+			objAdapter.Fill(ds,"member");
 			if((int)ds.Tables["member"].Rows[0][0]>0)
 				myLabel.Text="会员名 "+UserName+" 已经有人使用！";
 			else
 			{
 				myUpdateCmd.Parameters.Clear();
 				myUpdateCmd.CommandText="select groupid from member where id="+theID;
-				myCmd.Fill(ds,"groupid");
+				objAdapter.Fill(ds,"groupid");
 				if(ds.Tables["groupid"].Rows.Count==0)
 					myLabel.Text="会员 "+UserName+" 不存在！";
 				else
 				{
-					intGroup=ds.Tables["groupid"].Rows[0]["groupid"].ToString();
+					oldGroups=ds.Tables["groupid"].Rows[0]["groupid"].ToString();
 					strSQL="update member set name=?,";
 					if(UserPassword!="")
 						strSQL+="[password]=?,";
@@ -136,11 +136,11 @@ namespace Article.Admin
 						myUpdateCmd.ExecuteNonQuery();
 						myUpdateCmd.Parameters.Clear();
 
-						if(intGroup!=intGroupID.ToString())
+						if(oldGroups!=intGroupID.ToString())
 						{
-							if(intGroup!="")
+							if(oldGroups!="")
 							{
-								myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
+								myUpdateCmd.CommandText="update groups set membernum=membernum-1 where id in ("+oldGroups+")";
 								myUpdateCmd.ExecuteNonQuery();
 							}
 							myUpdateCmd.CommandText="update groups set membernum=membernum+1 where id="+intGroupID;
@@ -162,13 +162,13 @@ namespace Article.Admin
 		public void MyDataGrid_Delete(Object sender,System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
 			string strSQL="select groupid from member where id="+MyDataGrid.DataKeys[e.Item.ItemIndex];
-			string intGroup;
+			string oldGroups;
 			OleDbConnection myConn=new OleDbConnection(myConst.ConnString);
 			OleDbCommand myCmd=new OleDbCommand(strSQL,myConn);
 			myConn.Open();
 			OleDbDataReader myReader=myCmd.ExecuteReader();
 			if(myReader.Read())
-				intGroup=myReader["groupid"].ToString();
+				oldGroups=myReader["groupid"].ToString();
 			else
 			{
 				myLabel.Text="<br>本会员已不存在";
@@ -187,9 +187,9 @@ namespace Article.Admin
 				myLabel.Visible=true;
 				myCmd.CommandText="update const set membernum=membernum-1";
 				myCmd.ExecuteNonQuery();
-				if(intGroup!="")
+				if(oldGroups!="")
 				{
-					myCmd.CommandText="update groups set membernum=membernum-1 where id in ("+intGroup+")";
+					myCmd.CommandText="update groups set membernum=membernum-1 where id in ("+oldGroups+")";
 					myCmd.ExecuteNonQuery();
 				}
 			}
@@ -230,11 +230,11 @@ namespace Article.Admin
 				strSQL=" select * from member where name=?";
 				
 			OleDbConnection myConn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter myCmd=new OleDbDataAdapter(strSQL,myConn);
+			OleDbDataAdapter objAdapter=new OleDbDataAdapter(strSQL,myConn);
 			if(keyword!=""&&where!="")
-				myCmd.SelectCommand.Parameters.AddWithValue("name",keyword);
+				objAdapter.SelectCommand.Parameters.AddWithValue("name",keyword);
 			DataSet ds=new DataSet();
-			myCmd.Fill(ds,"member");
+			objAdapter.Fill(ds,"member");
 			MyDataGrid.DataSource=ds.Tables["member"].DefaultView;
 			MyDataGrid.PagerStyle.Mode=System.Web.UI.WebControls.PagerMode.NumericPages;
 			//分页
@@ -247,9 +247,9 @@ namespace Article.Admin
 			//构造分组的DataView
 			string strSQL="select id, name from groups";
 			OleDbConnection myConn=new OleDbConnection(myConst.ConnString);
-			OleDbDataAdapter myCmd=new OleDbDataAdapter(strSQL,myConn);
+			OleDbDataAdapter objAdapter=new OleDbDataAdapter(strSQL,myConn);
 			DataSet ds=new DataSet();
-			myCmd.Fill(ds,"group");
+			objAdapter.Fill(ds,"group");
 			return ds.Tables["group"].DefaultView;
 		}
 		
