@@ -57,8 +57,8 @@ namespace Article.Admin
 			{
 				myCommand.CommandText = mySQL;
 				
-				int adds=myCommand.ExecuteNonQuery();
-				if (adds>0)
+				int deleted=myCommand.ExecuteNonQuery();
+				if (deleted>0)
 				{
 					myLabel.Text = lang["delete_success"].ToString();
 					myCommand.CommandText = "update const set ncmembernum=ncmembernum-1";
@@ -108,7 +108,7 @@ namespace Article.Admin
 			if( e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem || e.Item.ItemType == ListItemType.EditItem)
 			{
 				LinkButton	passButton = (LinkButton)e.Item.Cells[8].Controls[0];
-				if (((TableCell)e.Item.Cells[7]).Text != "&nbsp;"){
+				if (e.Item.Cells[7].Text != "&nbsp;"){
 					passButton.Text = lang["resend_code"].ToString();
 					passButton.CommandName = "Resend";
 				}
