@@ -32,19 +32,16 @@ public class MemberAdd : BasePage {
     if(!Page.IsPostBack) {
       BindGroups();
       string[] s;
-      string v;
       ListItem li;
       /* 加载职业列表 */
       s=(lang["job_types"]).ToString().Split(',');
-      foreach(string vv in s) {
-        v=vv;
+      foreach(string v in s) {
         li=new ListItem(v,v);
         job.Items.Add(li);
       }
       /* 加载学历列表 */
       s=(lang["credential_types"]).ToString().Split(',');
-      foreach(string vv in s) {
-        v=vv;
+      foreach(string v in s) {
         li=new ListItem(v,v);
         edu.Items.Add(li);
       }
