@@ -81,7 +81,7 @@ namespace Article.Admin
 					myLabel.Text="只能转移到不同的分类中";
 					return ;
 				}
-				int allnum,imgnum;
+				int articlenum,imgnum;
 				int fromClass = int.Parse( ClassID.SelectedItem.Value );
 				int fromNclass = int.Parse( NclassID.SelectedItem.Value );
 				int toClass = int.Parse( ToClassID.SelectedItem.Value );
@@ -92,9 +92,9 @@ namespace Article.Admin
 				myCommand.CommandText = sql;
 				myReader = myCommand.ExecuteReader();
 				if(myReader.Read())
-					allnum = myReader.GetInt32(0);
+					articlenum = myReader.GetInt32(0);
 				else
-					allnum = 0 ;
+					articlenum = 0 ;
 				myReader.Close() ;
 
 				myCommand.CommandText = "select count(*) from article where imgnews=-1 and classid="+fromClass+" and nclassid=" + fromNclass ;
@@ -112,16 +112,16 @@ namespace Article.Admin
 				myCommand.CommandText = "update article_nc set classid=" + toClass+" ,nclassid=" + toNclass +" where classid=" + fromClass + " and nclassid=" + fromNclass ;
 				myCommand.ExecuteNonQuery();
 
-				myCommand.CommandText = "update Aclass set articlenum=articlenum-"+allnum+",imgnewsnum=imgnewsnum-"+imgnum+", lastupdate='"+DateTime.Now+"' where classid="+fromClass;
+				myCommand.CommandText = "update Aclass set articlenum=articlenum-"+articlenum+",imgnewsnum=imgnewsnum-"+imgnum+", lastupdate='"+DateTime.Now+"' where classid="+fromClass;
 				myCommand.ExecuteNonQuery();
 
-				myCommand.CommandText = "update Aclass set articlenum=articlenum+"+allnum+",imgnewsnum=imgnewsnum+"+imgnum+", lastupdate='"+DateTime.Now+"' where classid="+toClass;
+				myCommand.CommandText = "update Aclass set articlenum=articlenum+"+articlenum+",imgnewsnum=imgnewsnum+"+imgnum+", lastupdate='"+DateTime.Now+"' where classid="+toClass;
 				myCommand.ExecuteNonQuery();
 
-				myCommand.CommandText = "update Anclass set narticlenum=narticlenum-"+(allnum+imgnum)+", lastupdate='"+DateTime.Now+"' where nclassid="+fromNclass;
+				myCommand.CommandText = "update Anclass set narticlenum=narticlenum-"+(articlenum+imgnum)+", lastupdate='"+DateTime.Now+"' where nclassid="+fromNclass;
 				myCommand.ExecuteNonQuery();
 
-				myCommand.CommandText = "update Anclass set narticlenum=narticlenum+"+(allnum+imgnum)+", lastupdate='"+DateTime.Now+"' where nclassid="+toNclass;
+				myCommand.CommandText = "update Anclass set narticlenum=narticlenum+"+(articlenum+imgnum)+", lastupdate='"+DateTime.Now+"' where nclassid="+toNclass;
 				myCommand.ExecuteNonQuery();
 
 				myLabel.Text="<br>新闻转换成功!";
