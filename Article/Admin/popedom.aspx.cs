@@ -15,8 +15,8 @@ namespace Article.Admin
     public void Page_Load(object sender, System.EventArgs E)
     {
       myConst = new MyConst(MapPath(""));
-      Talradex.Users.Users AU = NewUser();
-      if (AU.Class != 1)
+      Talradex.Users.Users myUser = NewUser();
+      if (myUser.Class != 1)
       {
         Page.Visible = false;
       }
