@@ -76,7 +76,7 @@ namespace Article.Admin
 	  public void BindallStyle()
 	  {
 		DataSet mydata=new DataSet();
-		DataView allsite;
+		DataView styleView;
 
 		int asel=-1,adef=-1;
 		if(allStyle.SelectedIndex>=0)
@@ -92,13 +92,13 @@ namespace Article.Admin
 		
 
 
-		allsite=mydata.Tables[0].DefaultView;
-		allsite.AllowDelete=true;
+		styleView=mydata.Tables[0].DefaultView;
+		styleView.AllowDelete=true;
 
-		allsite.RowFilter="isdefault=1";
-		if(allsite.Count>0)
+		styleView.RowFilter="isdefault=1";
+		if(styleView.Count>0)
 		{
-		       adef=(int)(allsite[0]["id"]);
+		       adef=(int)(styleView[0]["id"]);
 		       if(asel<0)
 			   asel=adef;
 		}
