@@ -8,7 +8,7 @@ using System.Web.Security;
 namespace Article
 {
 	/// <summary>
-	/// memberlostpass ?? 的摘要说明。
+	/// memberlostpass 的摘要说明。
 	/// </summary>
 	public class MemberLostPass : BasePage
 	{
