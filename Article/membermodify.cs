@@ -51,12 +51,12 @@ namespace Article {
 			}
 
 			if (!Page.IsPostBack) {
-				foreach (string rt in lang["job_types"].ToString().Split(',')) {
-					ListItem li = new ListItem(rt, rt);
+				foreach (string type in lang["job_types"].ToString().Split(',')) {
+					ListItem li = new ListItem(type, type);
 					job.Items.Add(li);
 				}
-				foreach (string rt in lang["credential_types"].ToString().Split(',')) {
-					ListItem li = new ListItem(rt, rt);
+				foreach (string type in lang["credential_types"].ToString().Split(',')) {
+					ListItem li = new ListItem(type, type);
 					edu.Items.Add(li);
 				}
 				btPost.Text = lang["submit_text"].ToString();
