@@ -11,18 +11,16 @@ namespace WbControls
             get
             {
                 EnsureChildControls();
-                string s = (string)Page.Request.Form[this.ID];
+                string s = Page.Request.Form[this.ID];
                 if (s == null)
                 {
                     return DateTime.Now;
                 }
 
-                DateTime returnVal;
                 String[] sDate = s.Split(',');
                 try
                 {
-                    returnVal = new DateTime(Int32.Parse(sDate[0]),Int32.Parse(sDate[1])+1,Int32.Parse(sDate[2]),Int32.Parse(sDate[3]),Int32.Parse(sDate[4]),Int32.Parse(sDate[5]));
-                    return returnVal;
+                    return new DateTime(Int32.Parse(sDate[0]),Int32.Parse(sDate[1])+1,Int32.Parse(sDate[2]),Int32.Parse(sDate[3]),Int32.Parse(sDate[4]),Int32.Parse(sDate[5]));
                 }
                 catch
                 {

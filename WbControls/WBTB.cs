@@ -27,11 +27,10 @@ namespace WbControls
 		}
 		public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection values)
 		{
-			string text = ViewStateText;
-			string text2 = values[this.UniqueID];
-			if (!text.Equals(text2))
+			string postedText = values[this.UniqueID];
+			if (!ViewStateText.Equals(postedText))
 			{
-				Text = text2;
+				Text = postedText;
 				return true;
 			}
 			return false;
@@ -48,8 +47,7 @@ namespace WbControls
 		{
 			get
 			{
-				string text = ViewStateText;
-				return text;
+				return ViewStateText;
 			}
 			set
 			{
@@ -465,7 +463,7 @@ namespace WbControls
 			c.Append("</td>\n");
 			c.Append("</tr>\n");
 			c.Append("<tr><td>");
-			// Task切换tab
+			// 切换tab
 			c.Append("<TABLE CELLPADDING=0 CELLSPACING=0 BORDER=0 width='100%'>");
 			c.Append("<TR><TD width='10'>&nbsp;</TD>");
 			c.Append("<TD CLASS=\"WBTB_TabOn\" id=\"WBTB_TabDesign\" onClick=\"if (WBTB_bTextMode) {WBTB_setMode();}\" unselectable=\"on\" width='30'>");
@@ -480,7 +478,7 @@ namespace WbControls
 			c.Append("<IMG unselectable=\"on\" SRC=\"wbTextBox/images/mode.view.gif\" ALIGN=\"absmiddle\" width=20 height=20>&nbsp;VIEW\n");
 			c.Append("</TD>\n");
 			c.Append("<TD align='right'>");
-			// Task 调整编辑区域大小
+			// 调整编辑区域大小
 			c.Append("<a href=\"javascript:WBTB_Size(-300)\"><img src=\"wbTextBox/images/minus.gif\" unselectable=\"on\" border='0'></a> <a href=\"javascript:WBTB_Size(300)\"><img src=\"wbTextBox/images/plus.gif\" unselectable=\"on\" border='0'></a>");
 			c.Append("</TD><TD width='20'></TD></TR></TABLE>");
 			c.Append("</td></tr>");
