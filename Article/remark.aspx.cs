@@ -125,9 +125,9 @@ namespace Article
         
         private void ShowList()
         {
-            string sqlCombine;
+            string sqlCount;
             string sql; 
-            string sqlRecordNum;
+            string sqlIDs;
             string pageLink;
             Int32 pageCount;
             Int32 currentPage;
@@ -141,9 +141,9 @@ namespace Article
                 currentPage = Int32.Parse(this.Request.QueryString["page"]);
             else 
                 currentPage = 1;
-            sqlCombine="select remarkNum from article where articleID="
+            sqlCount="select remarkNum from article where articleID="
                    + this.ArticleID;
-            sqlRecordNum
+            sqlIDs
                    = "select remarkid from remark where ArticleID=" + this.ArticleID
                    + " order by remarkid";
             sql="select top " + myConst.PageSize
@@ -152,7 +152,7 @@ namespace Article
                    + "  and remarkID<=";
             pageLink = "&ID=" + this.ArticleID;
 
-            myCommand.CommandText=sqlCombine;
+            myCommand.CommandText=sqlCount;
             this.myReader=myCommand.ExecuteReader();
             if(myReader.Read())
                 dataRows=myReader.GetInt32(0);
@@ -166,7 +166,7 @@ namespace Article
             pageCount=Convert.ToInt32(Math.Ceiling(
                                 Convert.ToDouble(dataRows)/myConst.PageSize));
             if(currentPage>pageCount) currentPage=pageCount;
-            myCommand.CommandText=sqlRecordNum;
+            myCommand.CommandText=sqlIDs;
             setStart = dataRows-currentPage*myConst.PageSize;
             if(setStart<0)
             {
