@@ -48,16 +48,16 @@ public class Search:BasePageSearch
 
 		// cid=0 for search all cid
 		string sql1,sql2;
-		int n=0;		// total pages
+		int pageCount=0;		// total pages
 		int pageEnd=0;
 		int totalCount=0; // total of the result
 		int pageCurrent;
-		int pageOffsize; // skipping record
+		int pageOffset; // skipping record
 		int pageMaxrecord; // max record in each page
 		int firstArticleID=0; 
 		int lastArticleID=0;
 
-		string strparamn="";
+		string strParams="";
 		string strWhere;
 
 
@@ -118,26 +118,26 @@ public class Search:BasePageSearch
 			sql1="select top 100 articleID from article order by articleid desc";
 			sql2="select  articleID,title,hits,dateAndTime, article.classID, class, permitGroups, aurl from Aclass right join article on Aclass.classID=article.classID where articleid<=";
 
-			strparamn="&type=new";
+			strParams="&type=new";
 		}else if(classID>0){
 			sql1="select articleID from article  where ClassID=" + classID + " and " + strWhere + " order by articleid desc";
 			sql2="select articleID,title,hits,dateAndTime, article.classID, class, permitGroups, aurl from Aclass inner join article on Aclass.classID=article.classID where article.Classid=" + classID + " and " + strWhere + "  and articleid<=";
-			strparamn="&cid=" + classID + "&Keyword=" + keyword + "&where=" + where;
+			strParams="&cid=" + classID + "&Keyword=" + keyword + "&where=" + where;
 		}else{
 			sql1="select articleID from article where  " + strWhere + " order by articleid desc";
 			sql2="select articleID,title,hits,dateAndTime, article.classID, class, permitGroups, aurl from Aclass inner join article on Aclass.classID=article.classID where " + strWhere + "  and articleID<=";
-			strparamn="&Keyword=" + keyword + "&where=" + where;
+			strParams="&Keyword=" + keyword + "&where=" + where;
 		}
 		// sql1 is temp sql for get current maxid
 		
-		n= Convert.ToInt32(Math.Ceiling( Convert.ToDouble(totalCount) / myConst.PageSize ));
+		pageCount= Convert.ToInt32(Math.Ceiling( Convert.ToDouble(totalCount) / myConst.PageSize ));
 		DataSet myDataSet=new DataSet();
 		myCommand.CommandText=sql1;	
 		// get maxid
-		pageOffsize=(pageCurrent-1) * myConst.PageSize;
+		pageOffset=(pageCurrent-1) * myConst.PageSize;
 		pageMaxrecord=myConst.PageSize;
 		ConnOpen();
-		myAdapter.Fill(myDataSet,pageOffsize, pageMaxrecord, "maxid");
+		myAdapter.Fill(myDataSet,pageOffset, pageMaxrecord, "maxid");
 
 		// get first and last artileID in current page
 		if(myDataSet.Tables["maxid"].Rows.Count>0){
@@ -187,7 +187,7 @@ public class Search:BasePageSearch
 			Response.Write(lang["no_news_match"].ToString());
 		myReader.Close();
 		
-		Pager mypager=new Pager(pageCurrent, totalCount, myConst.PageSize, strparamn);
+		Pager mypager=new Pager(pageCurrent, totalCount, myConst.PageSize, strParams);
 		mypager.First=lang["pager_first"].ToString();
 		mypager.Last=lang["pager_last"].ToString();
 		mypager.Prev=lang["pager_prev"].ToString();
