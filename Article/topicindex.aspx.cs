@@ -21,9 +21,9 @@ namespace Article {
 		public void GetList() {
 			string myCacheContent;
 			StringBuilder mySB=new StringBuilder();
-			StringBuilder myTempletCode = new StringBuilder();
-			myTempletCode.Append("newsTopicIndex");
-			myCacheContent=(string) Cache[myTempletCode.ToString()];
+			StringBuilder myCacheName = new StringBuilder();
+			myCacheName.Append("newsTopicIndex");
+			myCacheContent=(string) Cache[myCacheName.ToString()];
 			if (myCacheContent!=null){
 				Response.Write(myCacheContent);
 				return;
@@ -32,7 +32,7 @@ namespace Article {
 			GetTopic(ref mySB, ref myDataView);
 			Response.Write(mySB.ToString());
 			//結果放入 cache
-			Cache.Insert(myTempletCode.ToString(), mySB.ToString(), null, DateTime.Now.AddSeconds(myConst.CacheTime), System.TimeSpan.Zero);
+			Cache.Insert(myCacheName.ToString(), mySB.ToString(), null, DateTime.Now.AddSeconds(myConst.CacheTime), System.TimeSpan.Zero);
 		}
 		//取得专题
 		private void GetTopic(ref StringBuilder mySB, ref DataView dv)
