@@ -18,7 +18,7 @@ namespace Article {
         }
         
         private void GetName() {
-            int id = System.Convert.ToInt32(classID);
+            int id = classID;
             myCommand.CommandText = "select class from Aclass where classID=" + id;
             myReader = myCommand.ExecuteReader();
             if (myReader.Read()) {
@@ -28,7 +28,7 @@ namespace Article {
         }
         
         public void GetList() {
-            string strSql;
+            string pagerQuery;
             string countSql;
             string ctrlSql1;
             string ctrlSql2;
@@ -36,27 +36,27 @@ namespace Article {
             int PageSelected;
             int i;
             int num = this.myConst.PageSize;
-            int id = System.Convert.ToInt32(classID);
-            if ((Request.QueryString["page"] != null)) {
-                PageSelected = System.Int32.Parse((string)(Request.QueryString["page"]));
+            int id = classID;
+            if (Request.QueryString["page"] != null) {
+                PageSelected = System.Int32.Parse(Request.QueryString["page"]);
             }
             else {
                 PageSelected = 1;
             }
-            countSql = ("select topicNum from Aclass where classID=" + id);
-            ctrlSql1 = ("select top " 
-                        + (num 
-                           + (" topicID, topic, topictime from Atopic where classID=" 
-                              + (id + " order by topicID desc"))));
-            ctrlSql2 = ("select top 1 topicid from Atopic where topicid in(select top " 
-                        + (num * (PageSelected - 1)) 
-                        + (" topicID from Atopic where ClassID=" 
-                           + (id + " order by topicid desc) order by topicid asc")));
-            ctrlSql3 = ("select top " 
-                        + (num 
-                           + ("  topicID, topic, topictime from  Atopic where Classid=" 
-                              + (id + "  and topicid<"))));
-            strSql = ("&ClassID=" + id);
+            countSql = "select topicNum from Aclass where classID=" + id;
+            ctrlSql1 = "select top " 
+                        + num 
+                        + " topicID, topic, topictime from Atopic where classID=" 
+                        + id + " order by topicID desc";
+            ctrlSql2 = "select top 1 topicid from Atopic where topicid in(select top " 
+                        + num * (PageSelected - 1) 
+                        + " topicID from Atopic where ClassID=" 
+                        + id + " order by topicid desc) order by topicid asc";
+            ctrlSql3 = "select top " 
+                        + num 
+                        + "  topicID, topic, topictime from  Atopic where Classid=" 
+                        + id + "  and topicid<";
+            pagerQuery = "&ClassID=" + id;
             myCommand.CommandText = countSql;
             myReader = myCommand.ExecuteReader();
             int total;
@@ -68,8 +68,8 @@ namespace Article {
                 return;
             }
             myReader.Close();
-            int pageCount = System.Convert.ToInt32(Math.Ceiling((System.Convert.ToDouble(total) / num)));
-            if ((PageSelected == 1)) {
+            int pageCount = System.Convert.ToInt32(Math.Ceiling(System.Convert.ToDouble(total) / num));
+            if (PageSelected == 1) {
                 myCommand.CommandText = ctrlSql1;
             }
             else {
@@ -82,7 +82,7 @@ namespace Article {
                     i = 0;
                 }
                 myReader.Close();
-                myCommand.CommandText = (ctrlSql3 + (i + " order by topicid desc"));
+                myCommand.CommandText = ctrlSql3 + i + " order by topicid desc";
             }
             myReader = myCommand.ExecuteReader();
             while (myReader.Read()) {
@@ -93,7 +93,7 @@ namespace Article {
                 Response.Write("' target=_blank>");
                 Response.Write(HttpUtility.HtmlEncode(myReader.GetString(1)));
                 Response.Write("</a>&nbsp;");
-                if ((myReader.GetDateTime(2) < System.DateTime.Today.Date)) {
+                if (myReader.GetDateTime(2) < System.DateTime.Today.Date) {
                     Response.Write(" <font class=gray>(");
                     Response.Write(Talradex.Time.Time.FormatTime(myReader.GetDateTime(2)));
                 }
@@ -104,7 +104,7 @@ namespace Article {
                 Response.Write(")</font><br>");
             }
             myReader.Close();
-            Pager pager = new Pager(PageSelected, total, num, strSql);
+            Pager pager = new Pager(PageSelected, total, num, pagerQuery);
             Response.Write("<table width=95% align=center height=40><tr><td align=center>");
             Response.Write(pager.Text);
             Response.Write("</td></tr></table>");
