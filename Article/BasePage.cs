@@ -1057,11 +1057,11 @@ namespace Article
 				if(cookie["membername"]==null)
 					memberName="";
 				else
-					memberName=(string)cookie["membername"];
+					memberName=cookie["membername"];
 				if(cookie["memberpass"]==null)
 					memberPass="";
 				else
-					memberPass=(string)cookie["memberpass"];
+					memberPass=cookie["memberpass"];
 			}
 			if(memberName=="" || memberPass=="")
 				mb=new Member();
