@@ -134,31 +134,30 @@ namespace Article
 					{
 						//如果找到了这个文件，将数据库文件处理
 						//去掉temp_
-						string s = UpArray[i].Replace("temp_","");
-						string t;
+						string newFile = UpArray[i].Replace("temp_","");
 						//判断上传的资料是图片按钮还是内容按钮
 						if (titleimg== UpArray[i])
 						{
 							//如果找到titleimg代表是title图片
 							//记录图片的位置
-							titleimg = s;
+							titleimg = newFile;
 						}
 						else
 						{
 							if (body.IndexOf(UpArray[i]) > -1 )
 							{
 								//在正文中找到了内容
-								body=body.Replace(UpArray[i],s);
+								body=body.Replace(UpArray[i],newFile);
 							}
 							else
 							{
 								System.IO.File.Delete(Server.MapPath(UpArray[i]));
-								s="";
+								newFile="";
 							}
 						}
-						if (s !="")
-							System.IO.File.Move(Server.MapPath(UpArray[i]),Server.MapPath(s)); 
-						UpArray[i]= s;
+						if (newFile !="")
+							System.IO.File.Move(Server.MapPath(UpArray[i]),Server.MapPath(newFile)); 
+						UpArray[i]= newFile;
 					}
 
 
