@@ -83,7 +83,7 @@ namespace Article.Admin
 				string strSQL;
 				int iClassID,iNClassID,iTopicID;
 				string Content,sTitleImg;
-				string[] Temp = Upfile.Split(',');
+				string[] files = Upfile.Split(',');
 				DataSet myDataSet = new DataSet();
 
 				myLabel.Visible = true;
@@ -101,25 +101,25 @@ namespace Article.Admin
 					Content = Body.Value;
 
 				//分析内容变量并删除无用文件(只处理上传目录中的临时文件)
-				for (int i=0;i<Temp.Length;i++)
+				for (int i=0;i<files.Length;i++)
 				{
-					if (Temp[i] == "") continue;
-					if (!File.Exists(Server.MapPath(Temp[i])) || !Path.GetFileName(Temp[i]).StartsWith("temp_") || Path.GetDirectoryName(Server.MapPath(Temp[i])) != Server.MapPath(myConst.UploadPath))
-						Temp[i] = "";
+					if (files[i] == "") continue;
+					if (!File.Exists(Server.MapPath(files[i])) || !Path.GetFileName(files[i]).StartsWith("temp_") || Path.GetDirectoryName(Server.MapPath(files[i])) != Server.MapPath(myConst.UploadPath))
+						files[i] = "";
 					else
 					{
-						string Temp1 = Temp[i].Replace("temp_","");
-						if (sTitleImg == Temp[i])
-							sTitleImg = Temp1;
-						else if (Content.IndexOf(Temp[i])>-1)
-							Content = Content.Replace(Temp[i],Temp1);
+						string newFile = files[i].Replace("temp_","");
+						if (sTitleImg == files[i])
+							sTitleImg = newFile;
+						else if (Content.IndexOf(files[i])>-1)
+							Content = Content.Replace(files[i],newFile);
 						else
 						{
-							File.Delete(Server.MapPath(Temp[i]));
-							Temp1 = "";
+							File.Delete(Server.MapPath(files[i]));
+							newFile = "";
 						}
-						if (Temp1 != "") File.Move(Server.MapPath(Temp[i]),Server.MapPath(Temp1));
-						Temp[i] = Temp1;
+						if (newFile != "") File.Move(Server.MapPath(files[i]),Server.MapPath(newFile));
+						files[i] = newFile;
 					}
 				}
 			
@@ -185,13 +185,13 @@ namespace Article.Admin
 					myAdapter.Update(myDataSet,"article");
 					
 
-					if (Temp.Length>0 && newID>0)
+					if (files.Length>0 && newID>0)
 					{
-						foreach (string temp in Temp)
+						foreach (string file in files)
 						{
-							if (temp == "") continue;
+							if (file == "") continue;
 							myCommand.CommandText = "insert into upload (path, " + (iHidden?"articleid_nc":"articleid") + ") values(?,"+newID+")";
-							OleDbParameter pathParam = myCommand.Parameters.AddWithValue("@path", temp);
+							OleDbParameter pathParam = myCommand.Parameters.AddWithValue("@path", file);
 							myCommand.ExecuteNonQuery();
 							myCommand.Parameters.Remove(pathParam);
 						}
