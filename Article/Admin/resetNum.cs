@@ -22,7 +22,7 @@ namespace Article.Admin
 			if (Page.IsPostBack==true)
 			{
 				string strSql;
-				int tmpint;
+				int count;
 				ArrayList myArray=new ArrayList();
 				
 				strSql ="select classid from Aclass";
@@ -41,26 +41,26 @@ namespace Article.Admin
 						myCommand.CommandText="select count(*) from article where imgnews=0 and classID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update Aclass set articleNum=" + tmpint +" where classID=" + myArray[i];
+						myCommand.CommandText="update Aclass set articleNum=" + count +" where classID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 
 						
 						myCommand.CommandText="select count(*) from article where imgnews=-1 and classID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update Aclass set imgnewsNum=" + tmpint +" where classID=" + myArray[i];
+						myCommand.CommandText="update Aclass set imgnewsNum=" + count +" where classID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 
 						myCommand.CommandText="select count(*) from Atopic where classID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update Aclass set topicNum=" + tmpint +" where classID=" + myArray[i];
+						myCommand.CommandText="update Aclass set topicNum=" + count +" where classID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 					}
 
@@ -79,9 +79,9 @@ namespace Article.Admin
 						myCommand.CommandText="select count(*) from article where NclassID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update ANclass set NarticleNum=" + tmpint +" where NclassID=" + myArray[i];
+						myCommand.CommandText="update ANclass set NarticleNum=" + count +" where NclassID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 					}
 
@@ -100,9 +100,9 @@ namespace Article.Admin
 						myCommand.CommandText="select count(*) from article where topicID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update Atopic set newsNum=" + tmpint +" where topicID=" + myArray[i];
+						myCommand.CommandText="update Atopic set newsNum=" + count +" where topicID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 					}
 
@@ -121,9 +121,9 @@ namespace Article.Admin
 						myCommand.CommandText="select count(*) from article where userID=" + myArray[i];
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update Admin set addNum=" + tmpint +" where ID=" + myArray[i];
+						myCommand.CommandText="update Admin set addNum=" + count +" where ID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 					}
 
@@ -131,30 +131,30 @@ namespace Article.Admin
 					myCommand.CommandText="select count(*) from article";
 					myReader=myCommand.ExecuteReader();
 					myReader.Read();
-					tmpint=myReader.GetInt32(0);
+					count=myReader.GetInt32(0);
 					myReader.Close();
-					myCommand.CommandText="update const set articleNum=" + tmpint;
+					myCommand.CommandText="update const set articleNum=" + count;
 					myCommand.ExecuteNonQuery();
 
 					myCommand.CommandText="select count(*) from article_nc";
 					myReader=myCommand.ExecuteReader();
 					myReader.Read();
-					tmpint=myReader.GetInt32(0);
+					count=myReader.GetInt32(0);
 					myReader.Close();
-					myCommand.CommandText="update const set hiddenNum=" + tmpint;
+					myCommand.CommandText="update const set hiddenNum=" + count;
 					myCommand.ExecuteNonQuery();
 
 					myCommand.CommandText="select count(*) from article where ImgNews=-1";
 					myReader=myCommand.ExecuteReader();
 					myReader.Read();
-					tmpint=myReader.GetInt32(0);
+					count=myReader.GetInt32(0);
 					myReader.Close();
-					myCommand.CommandText="update const set imgNewsNum=" + tmpint;
+					myCommand.CommandText="update const set imgNewsNum=" + count;
 					myCommand.ExecuteNonQuery();
 
 					myCommand.CommandText="select count(*) from remark";
-					tmpint=(int)myCommand.ExecuteScalar();
-					myCommand.CommandText="update const set remarkNum=" + tmpint;
+					count=(int)myCommand.ExecuteScalar();
+					myCommand.CommandText="update const set remarkNum=" + count;
 					myCommand.ExecuteNonQuery();
 
 					myLabel.Text="更新新闻数成功!";
@@ -177,7 +177,7 @@ namespace Article.Admin
 			if (Page.IsPostBack==true)
 			{
 				string strSql;
-				int tmpint;
+				int count;
 				ArrayList myArray=new ArrayList();
 				
 				strSql ="select id from groups";
@@ -196,26 +196,26 @@ namespace Article.Admin
 						myReader=myCommand.ExecuteReader();
 						myReader.Read();
 
-						tmpint=myReader.GetInt32(0);
+						count=myReader.GetInt32(0);
 						myReader.Close();
-						myCommand.CommandText="update groups set memberNum=" + tmpint +" where ID=" + myArray[i];
+						myCommand.CommandText="update groups set memberNum=" + count +" where ID=" + myArray[i];
 						myCommand.ExecuteNonQuery();
 					}
 
 					myCommand.CommandText="select count(*) from member";
 					myReader=myCommand.ExecuteReader();
 					myReader.Read();
-					tmpint=myReader.GetInt32(0);
+					count=myReader.GetInt32(0);
 					myReader.Close();
-					myCommand.CommandText="update const set memberNum=" + tmpint;
+					myCommand.CommandText="update const set memberNum=" + count;
 					myCommand.ExecuteNonQuery();
 
 					myCommand.CommandText="select count(*) from member_nc";
 					myReader=myCommand.ExecuteReader();
 					myReader.Read();
-					tmpint=myReader.GetInt32(0);
+					count=myReader.GetInt32(0);
 					myReader.Close();
-					myCommand.CommandText="update const set ncmemberNum=" + tmpint;
+					myCommand.CommandText="update const set ncmemberNum=" + count;
 					myCommand.ExecuteNonQuery();
 					
 					myLabel.Text="更新会员数成功!";
